@@ -1,0 +1,212 @@
+// Stand-in for DOTween (DG.Tweening): tweens, tweeners and sequences advanced on the player loop.
+using System;
+using System.Collections.Generic;
+
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+
+    public abstract class Tween
+    {
+        internal float duration, delay, position;
+        internal Ease ease;
+        internal bool unscaled, started, completed, killed, playing = true;
+        internal int createdFrame;
+        internal object target;
+        internal TweenCallback onComplete;
+
+        internal float Span
+        {
+            get { return delay + duration; }
+        }
+
+        // Moves the tween to a time (delay included) and renders it; completes it at the end.
+        internal void Goto(float pos)
+        {
+            if (completed || killed)
+            {
+                return;
+            }
+            position = pos;
+            if (pos < delay)
+            {
+                return;
+            }
+            if (!started)
+            {
+                started = true;
+                Startup();
+            }
+            float t = duration > 0f ? Math.Min(1f, (pos - delay) / duration) : 1f;
+            Render(t);
+            if (!killed && pos >= Span)
+            {
+                completed = true;
+                if (onComplete != null)
+                {
+                    onComplete();
+                }
+            }
+        }
+
+        internal abstract void Startup();
+
+        internal abstract void Render(float t);
+
+        public void Kill(bool complete = false)
+        {
+            if (killed)
+            {
+                return;
+            }
+            if (complete)
+            {
+                Goto(Span);
+            }
+            killed = true;
+        }
+
+        public bool IsActive()
+        {
+            return !killed && !completed;
+        }
+
+        public bool IsPlaying()
+        {
+            return IsActive() && playing;
+        }
+    }
+
+    public class Tweener : Tween
+    {
+        readonly Action startup;
+        readonly Action<float> apply;
+
+        internal Tweener(object target, Action startup, Action<float> apply, float duration)
+        {
+            this.target = target;
+            this.startup = startup;
+            this.apply = apply;
+            this.duration = duration;
+            ease = Ease.OutQuad;
+            DOTween.Register(this);
+        }
+
+        internal override void Startup()
+        {
+            if (TargetGone())
+            {
+                return;
+            }
+            startup();
+        }
+
+        internal override void Render(float t)
+        {
+            if (TargetGone())
+            {
+                return;
+            }
+            apply(EaseFunc.Evaluate(ease, t));
+        }
+
+        // As DOTween's safe mode: a tween whose target object was destroyed is killed.
+        bool TargetGone()
+        {
+            UnityEngine.Object o = target as UnityEngine.Object;
+            if (target != null && o == null)
+            {
+                killed = true;
+            }
+            return killed;
+        }
+    }
+
+    public sealed class Sequence : Tween
+    {
+        sealed class Item
+        {
+            public float at;
+            public Tween tween;
+            public TweenCallback callback;
+            public bool fired;
+        }
+
+        readonly List<Item> items = new List<Item>();
+        float lastStart;
+
+        internal Sequence()
+        {
+            ease = Ease.Linear;
+            DOTween.Register(this);
+        }
+
+        Sequence Add(float at, Tween tween, TweenCallback callback)
+        {
+            if (tween != null)
+            {
+                DOTween.Unregister(tween);
+                duration = Math.Max(duration, at + tween.Span);
+            }
+            items.Add(new Item { at = at, tween = tween, callback = callback });
+            return this;
+        }
+
+        public Sequence Append(Tween t)
+        {
+            lastStart = duration;
+            return Add(duration, t, null);
+        }
+
+        public Sequence Join(Tween t)
+        {
+            return Add(lastStart, t, null);
+        }
+
+        public Sequence Insert(float atPosition, Tween t)
+        {
+            lastStart = atPosition;
+            return Add(atPosition, t, null);
+        }
+
+        public Sequence AppendInterval(float interval)
+        {
+            duration += interval;
+            return this;
+        }
+
+        public Sequence AppendCallback(TweenCallback callback)
+        {
+            return Add(duration, null, callback);
+        }
+
+        internal override void Startup()
+        {
+        }
+
+        internal override void Render(float t)
+        {
+            float local = EaseFunc.Evaluate(ease, t) * duration;
+            if (t >= 1f)
+            {
+                local = duration;
+            }
+            for (int i = 0; i < items.Count && !killed; i++)
+            {
+                Item it = items[i];
+                if (it.tween != null)
+                {
+                    if (local >= it.at)
+                    {
+                        it.tween.Goto(local - it.at);
+                    }
+                }
+                else if (!it.fired && local >= it.at)
+                {
+                    it.fired = true;
+                    it.callback?.Invoke();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for TextMesh Pro (TMPro): UI text components that keep their text and colour.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public abstract class TMP_Text : Graphic
+    {
+        [SerializeField] string _text = "";
+
+        public virtual string text { get { return _text; } set { _text = value; } }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+}

@@ -1,0 +1,76 @@
+// Stand-in for Unity's engine (UnityEngine): the camera with real orthographic/perspective screen math (draws nothing).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        internal static readonly List<Camera> cameras = new List<Camera>();
+        internal static int screenWidth = 1280, screenHeight = 720;
+
+        [SerializeField] bool m_Orthographic;
+        [SerializeField] float m_OrthographicSize = 5f;
+        [SerializeField] float m_FieldOfView = 60f;
+        [SerializeField] float m_NearClipPlane = 0.3f;
+        float m_Aspect = -1f;
+
+        public Camera()
+        {
+            cameras.Add(this);
+        }
+
+        public static Camera main
+        {
+            get
+            {
+                cameras.RemoveAll(c => c == null);
+                return cameras.Find(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
+            }
+        }
+
+        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
+        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
+        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
+        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
+        public int pixelWidth => screenWidth;
+        public int pixelHeight => screenHeight;
+        public float aspect { get => m_Aspect > 0f ? m_Aspect : (float)screenWidth / screenHeight; set => m_Aspect = value; }
+
+        float HalfHeight(float depth) => m_Orthographic ? m_OrthographicSize : (float)Math.Tan(m_FieldOfView * Math.PI / 360.0) * depth;
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float h = HalfHeight(position.z);
+            var local = new Vector3((position.x / pixelWidth * 2f - 1f) * h * aspect, (position.y / pixelHeight * 2f - 1f) * h, position.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float h = HalfHeight(local.z);
+            return new Vector3((local.x / (h * aspect) + 1f) * 0.5f * pixelWidth, (local.y / h + 1f) * 0.5f * pixelHeight, local.z);
+        }
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
+            Vector3 direction = m_Orthographic ? transform.rotation * Vector3.forward : origin - transform.position;
+            return new Ray(origin, direction);
+        }
+    }
+
+    internal static class AssetsState
+    {
+        internal static void HostReset()
+        {
+            Camera.cameras.Clear();
+            BoxCollider2D.boxes.Clear();
+            Rigidbody.bodies.Clear();
+            Rigidbody.stepper = null;
+            GUILayout.lastLabel = null;
+            Gizmos.color = Color.white;
+        }
+    }
+}

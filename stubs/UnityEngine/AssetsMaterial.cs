@@ -1,0 +1,126 @@
+// Stand-in for Unity's engine (UnityEngine): shaders, materials and meshes (values kept, nothing drawn).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        static readonly List<string> names = new List<string>();
+
+        public static Shader Find(string name)
+        {
+            if (!shaders.TryGetValue(name, out var shader))
+            {
+                shaders[name] = shader = new Shader { name = name };
+            }
+            return shader;
+        }
+
+        public static int PropertyToID(string name)
+        {
+            if (!ids.TryGetValue(name, out var id))
+            {
+                ids[name] = id = names.Count + 1;
+                names.Add(name);
+            }
+            return id;
+        }
+
+        internal static string NameOfID(int id) => id > 0 && id <= names.Count ? names[id - 1] : null;
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> props = new Dictionary<string, object>();
+
+        public Shader shader { get; set; }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            props = new Dictionary<string, object>(source.props);
+        }
+
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+
+        T Get<T>(string name) => props.TryGetValue(name, out var v) && v is T t ? t : default;
+        public bool HasProperty(string name) => props.ContainsKey(name);
+        public void SetFloat(string name, float value) => props[name] = value;
+        public void SetInt(string name, int value) => props[name] = (float)value;
+        public void SetColor(string name, Color value) => props[name] = value;
+        public void SetVector(string name, Vector4 value) => props[name] = value;
+        public void SetTexture(string name, Texture value) => props[name] = value;
+        public float GetFloat(string name) => Get<float>(name);
+        public int GetInt(string name) => (int)Get<float>(name);
+        public Color GetColor(string name) => Get<Color>(name);
+        public Vector4 GetVector(string name) => Get<Vector4>(name);
+        public Texture GetTexture(string name) => Get<Texture>(name);
+    }
+
+    public class Mesh : Object
+    {
+        Vector3[] m_Vertices = new Vector3[0];
+        int[] m_Triangles = new int[0];
+        Color[] m_Colors = new Color[0];
+
+        public int vertexCount => m_Vertices.Length;
+
+        public Vector3[] vertices
+        {
+            get => (Vector3[])m_Vertices.Clone();
+            set => m_Vertices = (Vector3[])value.Clone();
+        }
+
+        public int[] triangles
+        {
+            get => (int[])m_Triangles.Clone();
+            set
+            {
+                if (value.Length % 3 != 0)
+                {
+                    Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3.");
+                    return;
+                }
+                foreach (int i in value)
+                {
+                    if (i < 0 || i >= m_Vertices.Length)
+                    {
+                        Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices.");
+                        return;
+                    }
+                }
+                m_Triangles = (int[])value.Clone();
+            }
+        }
+
+        public Color[] colors
+        {
+            get => (Color[])m_Colors.Clone();
+            set
+            {
+                if (value.Length != 0 && value.Length != m_Vertices.Length)
+                {
+                    Debug.LogError("Mesh.colors is out of bounds. The supplied array needs to be the same size as the Mesh.vertices array.");
+                    return;
+                }
+                m_Colors = (Color[])value.Clone();
+            }
+        }
+
+        public void Clear()
+        {
+            m_Vertices = new Vector3[0];
+            m_Triangles = new int[0];
+            m_Colors = new Color[0];
+        }
+    }
+}
