@@ -543,7 +543,7 @@ namespace UnityEngine
 
     public static class UnityHost
     {
-        public static List<string> Logs = new List<string>();
+        public static readonly List<string> Logs = new List<string>();
 
         public static Vector3 MousePosition { get => Input.mouse; set => Input.mouse = value; }
 
@@ -565,6 +565,8 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) => SceneManagement.SceneManager.builders[name] = build;
 
         public static void SetPlayerPrefsFile(string path) => PlayerPrefs.SetFile(path);
+
+        public static void SetSensor(string name, params float[] values) => InputSystem.InputSystem.HostSetSensor(name, values);
 
         public static void Reset()
         {
@@ -592,7 +594,14 @@ namespace UnityEngine
             Input.HostReset();
             SceneManagement.SceneManager.HostReset();
             PlayerPrefs.HostReset();
-            // other stand-ins' HostReset() calls
+            AssetsState.HostReset();
+            EventSystems.EventSystem.HostReset();
+            InputSystem.InputSystem.HostReset();
+            Rendering.PostProcessing.PostProcessManager.HostReset();
+            DG.Tweening.DOTween.HostReset();
+            global::cInput.HostReset();
+            global::Messenger.HostReset();
+            FMODUnity.RuntimeManager.HostReset();
             lock (Logs)
             {
                 Logs.Clear();
