@@ -66,9 +66,11 @@ public class DFMass : MonoBehaviour
 
     private void PlayerAttachEvent()
     {
+        if (simulator is DFRopeSimulation rope) rope.PlayerAttachEvent();
     }
 
     private void PlayerDettachEvent()
     {
+        if (simulator is DFRopeSimulation rope) rope.PlayerDettachEvent();
     }
 }

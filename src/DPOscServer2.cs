@@ -1,5 +1,4 @@
 using UnityEngine;
-using FullSerializer.Internal;
 
 
 /// <summary>

@@ -76,4 +76,16 @@ public class DPScanlineRenderer : PostProcessEffectRenderer<DPScanline> {
 		_scanLineTexture.SetPixel(1, 1, Color.black);
 		_scanLineTexture.Apply();
 	}
+
+	public override void Render(PostProcessRenderContext context) {
+		var sheet = context.propertySheets.Get(_scanlineShader);
+		sheet.properties.SetTexture("_ScanLineTex", _scanLineTexture);
+		sheet.properties.SetFloat("_Displacement", settings.Displacement);
+		sheet.properties.SetFloat("_MaskBlend", settings.MaskBlend);
+		sheet.properties.SetFloat("_MaskSize", settings.MaskSize);
+		sheet.properties.SetFloat("_Distortion", settings.Distortion);
+		if (settings.CRTDistortionTex.value != null) sheet.properties.SetTexture("_CRTDistortionTex", settings.CRTDistortionTex);
+
+		context.command.BlitFullscreenTriangle(context.source, context.destination, sheet, 0);
+	}
 }

@@ -4,7 +4,6 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Expandable;
 
 [RequireComponent (typeof (EventPreventDeselection))]
 public partial class DPScreenManager : MonoBehaviour

@@ -34,3 +34,13 @@ public class DPDialogData
         );
     }
 }
+
+public partial class DPScreenManager
+{
+    // Null clears the selection.
+    void SetSelected(GameObject go)
+    {
+        if (UnityEngine.EventSystems.EventSystem.current != null)
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(go);
+    }
+}

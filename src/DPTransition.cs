@@ -61,4 +61,17 @@ public class DPTransitionRenderer : PostProcessEffectRenderer<DPTransition> {
 		
 		base.Init();
 	}
+
+	public override void Render(PostProcessRenderContext context) {
+		var sheet = context.propertySheets.Get(_transitionShader);
+		sheet.properties.SetColor("_Color", settings.Color);
+		sheet.properties.SetFloat("_Cutoff", settings.Cutoff);
+		sheet.properties.SetFloat("_Fade", settings.Fade);
+		sheet.properties.SetFloat("_Distort", settings.Distort ? 1 : 0);
+		sheet.properties.SetFloat("_UseTopTexture", settings.UseTopTexture ? 1 : 0);
+		if (settings.Texture.value != null) sheet.properties.SetTexture("_TransitionTex", settings.Texture);
+		if (settings.TopTexture.value != null) sheet.properties.SetTexture("_TopTex", settings.TopTexture);
+
+		context.command.BlitFullscreenTriangle(context.source, context.destination, sheet, 0);
+	}
 }

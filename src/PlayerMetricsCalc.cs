@@ -88,6 +88,8 @@ public class PlayerMetricsCalc : MonoBehaviour
   {
     foreach (string animState in this.animStates)
     {
+      if (this.anim != null && this.anim.GetCurrentAnimatorStateInfo(0).IsName(animState))
+        return animState;
     }
     return "err";
   }

@@ -18,7 +18,7 @@ public class PlayerStateCavar : PlayerState
 
     public override void EnterState(PlayerStateMachine player)
     {
-        Debug.Log("State PlayerStateJump");
+        Debug.Log("State PlayerStateCavar");
 
         this.player = player;
 
