@@ -10,7 +10,6 @@ namespace UnityEngine
 
         public GameObject gameObject => go;
         public Transform transform => go?.tr;
-        public string tag { get => go.tag; set => go.tag = value; }
 
         internal override string GetName() => go != null ? go.name : base.GetName();
         internal override void SetName(string value)
@@ -25,8 +24,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string t) => go.tag == t;
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
@@ -110,10 +107,6 @@ namespace UnityEngine
         {
             Core.invokes.Add(new Core.InvokeCall { owner = this, method = methodName, at = Time.now + time, frame = Time.frameCount });
         }
-
-        public void CancelInvoke() => Core.invokes.RemoveAll(i => i.owner == this);
-        public void CancelInvoke(string methodName) => Core.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Core.invokes.Exists(i => i.owner == this && i.method == methodName);
     }
 
     public class ScriptableObject : Object

@@ -18,14 +18,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true) { }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         internal GameObject(string name, bool active, bool rect = false)
         {
             this.name = name;
@@ -50,8 +42,6 @@ namespace UnityEngine
                 Core.RefreshTree(this);
             }
         }
-
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 

@@ -23,8 +23,7 @@ namespace UnityEngine
                         foreach (var kv in JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(file)))
                         {
                             string v = kv.Value[1];
-                            prefs[kv.Key] = kv.Value[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture)
-                                : kv.Value[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+                            prefs[kv.Key] = kv.Value[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
                         }
                     }
                 }
@@ -36,13 +35,8 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static void SetString(string key, string value) => Prefs[key] = value ?? "";
         public static void SetInt(string key, int value) => Prefs[key] = value;
-        public static void SetFloat(string key, float value) => Prefs[key] = value;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => Prefs.Remove(key);
-        public static void DeleteAll() => Prefs.Clear();
 
         public static void Save()
         {
@@ -53,8 +47,7 @@ namespace UnityEngine
             var data = new Dictionary<string, string[]>();
             foreach (var kv in Prefs)
             {
-                string kind = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                data[kv.Key] = new[] { kind, kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture) };
+                data[kv.Key] = kv.Value is int i ? new[] { "i", i.ToString(CultureInfo.InvariantCulture) } : new[] { "s", (string)kv.Value };
             }
             string dir = Path.GetDirectoryName(Path.GetFullPath(file));
             Directory.CreateDirectory(dir);

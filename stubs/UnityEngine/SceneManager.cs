@@ -12,7 +12,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
@@ -35,8 +34,6 @@ namespace UnityEngine.SceneManagement
         internal string sceneName;
 
         public string name => sceneName;
-        public bool isLoaded { get { int h = handle; return SceneManager.loaded.Exists(s => s.handle == h); } }
-        public bool IsValid() => handle != 0;
     }
 
     public static class SceneManager
