@@ -362,8 +362,8 @@ public class PixelMask:Hitbox
             {
                 var b_p = (bdy + j) * other.MaskWidth + (i + bdx); //BitmapDatab
                 var a_p = (bay + j) * MaskWidth + (i + bax);
-                bool b =((int)other.pixelData[b_p].a - firstAlphaThreshold >= 0); //BitmapDataB
-                bool a =((int)pixelData[a_p].a - secondAlphaThreshold >= 0); //BitmapDataA
+                bool b =((int)other.pixelData[b_p].a - secondAlphaThreshold >= 0); //BitmapDataB
+                bool a =((int)pixelData[a_p].a - firstAlphaThreshold >= 0); //BitmapDataA
 
                 if (b && a)
                 {
