@@ -1797,6 +1797,7 @@ public class PlatformController : MonoBehaviour
     IEnumerator resetJumpCO(System.Action onComplete)
     {
         yield return new WaitForSeconds(0.3F);
+        ExternalJump = 0;
         ExternalJumpUp = 1;
         yield return null;
         ExternalJumpUp = 0;
