@@ -70,11 +70,6 @@ namespace DG.Tweening
         {
             return !killed && !completed;
         }
-
-        public bool IsPlaying()
-        {
-            return IsActive() && playing;
-        }
     }
 
     public class Tweener : Tween
@@ -128,8 +123,6 @@ namespace DG.Tweening
         {
             public float at;
             public Tween tween;
-            public TweenCallback callback;
-            public bool fired;
         }
 
         readonly List<Item> items = new List<Item>();
@@ -141,43 +134,38 @@ namespace DG.Tweening
             DOTween.Register(this);
         }
 
-        Sequence Add(float at, Tween tween, TweenCallback callback)
+        Sequence Add(float at, Tween tween)
         {
             if (tween != null)
             {
                 DOTween.Unregister(tween);
                 duration = Math.Max(duration, at + tween.Span);
             }
-            items.Add(new Item { at = at, tween = tween, callback = callback });
+            items.Add(new Item { at = at, tween = tween });
             return this;
         }
 
         public Sequence Append(Tween t)
         {
             lastStart = duration;
-            return Add(duration, t, null);
+            return Add(duration, t);
         }
 
         public Sequence Join(Tween t)
         {
-            return Add(lastStart, t, null);
+            return Add(lastStart, t);
         }
 
         public Sequence Insert(float atPosition, Tween t)
         {
             lastStart = atPosition;
-            return Add(atPosition, t, null);
+            return Add(atPosition, t);
         }
 
         public Sequence AppendInterval(float interval)
         {
             duration += interval;
             return this;
-        }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            return Add(duration, null, callback);
         }
 
         internal override void Startup()
@@ -200,11 +188,6 @@ namespace DG.Tweening
                     {
                         it.tween.Goto(local - it.at);
                     }
-                }
-                else if (!it.fired && local >= it.at)
-                {
-                    it.fired = true;
-                    it.callback?.Invoke();
                 }
             }
         }

@@ -13,8 +13,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
 
-        public bool isEmpty => m_Values.Count == 0;
-
         public void Clear() => m_Values.Clear();
 
         public void SetFloat(string name, float value) => m_Values[name] = value;

@@ -1,5 +1,4 @@
-// Stand-in for Unity's engine (UnityEngine): the camera with real orthographic/perspective screen math (draws nothing).
-using System;
+// Stand-in for Unity's engine (UnityEngine): the camera with real orthographic screen math (draws nothing).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,8 +10,7 @@ namespace UnityEngine
 
         [SerializeField] bool m_Orthographic;
         [SerializeField] float m_OrthographicSize = 5f;
-        [SerializeField] float m_FieldOfView = 60f;
-        [SerializeField] float m_NearClipPlane = 0.3f;
+        const float NearClipPlane = 0.3f;
         float m_Aspect = -1f;
 
         public Camera()
@@ -31,17 +29,13 @@ namespace UnityEngine
 
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
         public int pixelWidth => screenWidth;
         public int pixelHeight => screenHeight;
         public float aspect { get => m_Aspect > 0f ? m_Aspect : (float)screenWidth / screenHeight; set => m_Aspect = value; }
 
-        float HalfHeight(float depth) => m_Orthographic ? m_OrthographicSize : (float)Math.Tan(m_FieldOfView * Math.PI / 360.0) * depth;
-
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            float h = HalfHeight(position.z);
+            float h = m_OrthographicSize;
             var local = new Vector3((position.x / pixelWidth * 2f - 1f) * h * aspect, (position.y / pixelHeight * 2f - 1f) * h, position.z);
             return transform.position + transform.rotation * local;
         }
@@ -49,14 +43,14 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float h = HalfHeight(local.z);
+            float h = m_OrthographicSize;
             return new Vector3((local.x / (h * aspect) + 1f) * 0.5f * pixelWidth, (local.y / h + 1f) * 0.5f * pixelHeight, local.z);
         }
 
         public Ray ScreenPointToRay(Vector3 position)
         {
-            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
-            Vector3 direction = m_Orthographic ? transform.rotation * Vector3.forward : origin - transform.position;
+            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));
+            Vector3 direction = transform.rotation * Vector3.forward;
             return new Ray(origin, direction);
         }
     }

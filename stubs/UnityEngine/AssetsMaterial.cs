@@ -50,20 +50,16 @@ namespace UnityEngine
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         T Get<T>(string name) => props.TryGetValue(name, out var v) && v is T t ? t : default;
-        public bool HasProperty(string name) => props.ContainsKey(name);
         public void SetFloat(string name, float value) => props[name] = value;
         public void SetInt(string name, int value) => props[name] = (float)value;
         public void SetColor(string name, Color value) => props[name] = value;
         public void SetVector(string name, Vector4 value) => props[name] = value;
-        public void SetTexture(string name, Texture value) => props[name] = value;
         public float GetFloat(string name) => Get<float>(name);
         public int GetInt(string name) => (int)Get<float>(name);
         public Color GetColor(string name) => Get<Color>(name);
         public Vector4 GetVector(string name) => Get<Vector4>(name);
-        public Texture GetTexture(string name) => Get<Texture>(name);
     }
 
     public class Mesh : Object
@@ -71,8 +67,6 @@ namespace UnityEngine
         Vector3[] m_Vertices = new Vector3[0];
         int[] m_Triangles = new int[0];
         Color[] m_Colors = new Color[0];
-
-        public int vertexCount => m_Vertices.Length;
 
         public Vector3[] vertices
         {

@@ -44,12 +44,11 @@ namespace UnityEngine
     {
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_FlipX, m_FlipY;
+        [SerializeField] bool m_FlipX;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -57,10 +56,8 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         [SerializeField] float m_Time = 5f;
-        [SerializeField] bool m_Emitting = true;
 
         public float time { get => m_Time; set => m_Time = value; }
-        public bool emitting { get => m_Emitting; set => m_Emitting = value; }
     }
 
     public class MeshFilter : Component
@@ -68,7 +65,6 @@ namespace UnityEngine
         [SerializeField] Mesh m_Mesh;
 
         public Mesh mesh { get => m_Mesh; set => m_Mesh = value; }
-        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
     }
 
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
@@ -128,7 +124,6 @@ namespace UnityEngine
         internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static RigidbodyStepper stepper;
 
-        [SerializeField] bool m_IsKinematic;
         Vector3 m_Velocity, m_AngularVelocity;
 
         public Rigidbody()
@@ -136,7 +131,6 @@ namespace UnityEngine
             bodies.Add(this);
         }
 
-        public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
         public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; Wake(); } }
         public Vector3 angularVelocity { get => m_AngularVelocity; set { m_AngularVelocity = value; Wake(); } }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -156,7 +150,7 @@ namespace UnityEngine
             bodies.RemoveAll(b => b == null);
             foreach (var b in bodies)
             {
-                if (b.m_IsKinematic || !b.gameObject.activeInHierarchy)
+                if (!b.gameObject.activeInHierarchy)
                 {
                     continue;
                 }

@@ -58,8 +58,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => enabledState;
     }
 
     public class MonoBehaviour : Behaviour

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal static Vector3 mouse;
 
         public static Vector3 mousePosition => mouse;
-        public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);

@@ -12,8 +12,6 @@ namespace UnityEngine
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
         public static float unscaledTime => (float)unscaledD;
         public static float unscaledDeltaTime => udt;
-        public static float realtimeSinceStartup => (float)unscaledD;
-        public static float fixedTime => (float)fixedD;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => frames;
