@@ -109,12 +109,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            t.delay = delay;
-            return t;
-        }
-
         public static T Play<T>(this T t) where T : Tween
         {
             t.playing = true;

@@ -8,19 +8,14 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal float duration, delay, position;
+        internal float duration, position;
         internal Ease ease;
         internal bool unscaled, started, completed, killed, playing = true;
         internal int createdFrame;
         internal object target;
         internal TweenCallback onComplete;
 
-        internal float Span
-        {
-            get { return delay + duration; }
-        }
-
-        // Moves the tween to a time (delay included) and renders it; completes it at the end.
+        // Moves the tween to a time and renders it; completes it at the end.
         internal void Goto(float pos)
         {
             if (completed || killed)
@@ -28,18 +23,14 @@ namespace DG.Tweening
                 return;
             }
             position = pos;
-            if (pos < delay)
-            {
-                return;
-            }
             if (!started)
             {
                 started = true;
                 Startup();
             }
-            float t = duration > 0f ? Math.Min(1f, (pos - delay) / duration) : 1f;
+            float t = duration > 0f ? Math.Min(1f, pos / duration) : 1f;
             Render(t);
-            if (!killed && pos >= Span)
+            if (!killed && pos >= duration)
             {
                 completed = true;
                 if (onComplete != null)
@@ -61,7 +52,7 @@ namespace DG.Tweening
             }
             if (complete)
             {
-                Goto(Span);
+                Goto(duration);
             }
             killed = true;
         }
@@ -126,7 +117,6 @@ namespace DG.Tweening
         }
 
         readonly List<Item> items = new List<Item>();
-        float lastStart;
 
         internal Sequence()
         {
@@ -139,7 +129,7 @@ namespace DG.Tweening
             if (tween != null)
             {
                 DOTween.Unregister(tween);
-                duration = Math.Max(duration, at + tween.Span);
+                duration = Math.Max(duration, at + tween.duration);
             }
             items.Add(new Item { at = at, tween = tween });
             return this;
@@ -147,19 +137,7 @@ namespace DG.Tweening
 
         public Sequence Append(Tween t)
         {
-            lastStart = duration;
             return Add(duration, t);
-        }
-
-        public Sequence Join(Tween t)
-        {
-            return Add(lastStart, t);
-        }
-
-        public Sequence Insert(float atPosition, Tween t)
-        {
-            lastStart = atPosition;
-            return Add(atPosition, t);
         }
 
         public Sequence AppendInterval(float interval)
