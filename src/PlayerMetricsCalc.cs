@@ -88,7 +88,7 @@ public class PlayerMetricsCalc : MonoBehaviour
   {
     foreach (string animState in this.animStates)
     {
-      if (this.anim != null && this.anim.GetCurrentAnimatorStateInfo(0).IsName(animState))
+      if (this.anim.GetCurrentAnimatorStateInfo(0).IsName(animState))
         return animState;
     }
     return "err";
