@@ -4,26 +4,8 @@ using UnityEngine;
 /// Saves and loads the state of every PlatformController in PlayerPrefs, as JSON under the
 /// object's name.
 /// </summary>
-public class DPLoadGameManager : MonoBehaviour
+public class DPLoadGameManager : SingletonMonoBehaviour<DPLoadGameManager>
 {
-    private static DPLoadGameManager instance;
-    public static DPLoadGameManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                var obj = new GameObject("_DPLoadGameManager");
-                obj.hideFlags = HideFlags.HideAndDontSave;
-
-                instance = obj.AddComponent<DPLoadGameManager>();
-                DontDestroyOnLoad(obj);
-            }
-
-            return instance;
-        }
-    }
-
     public void SaveState()
     {
         foreach (var controller in FindObjectsOfType<PlatformController>())

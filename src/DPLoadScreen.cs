@@ -6,26 +6,8 @@ using System;
 /// <summary>
 /// Loads a scene in single mode with its activation held back until ActivateScene.
 /// </summary>
-public class DPLoadScreen : MonoBehaviour
+public class DPLoadScreen : SingletonMonoBehaviour<DPLoadScreen>
 {
-    private static DPLoadScreen instance;
-    public static DPLoadScreen Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                var obj = new GameObject("_DPLoadScreen");
-                obj.hideFlags = HideFlags.HideAndDontSave;
-
-                instance = obj.AddComponent<DPLoadScreen>();
-                DontDestroyOnLoad(obj);
-            }
-
-            return instance;
-        }
-    }
-
     /// <summary>
     /// 0 to 100; reaches 100 when the scene is ready to be activated.
     /// </summary>

@@ -6,26 +6,8 @@ using DG.Tweening;
 /// <summary>
 /// Full screen fades and flashes, drawn by a DPTransition effect on a global volume of its own.
 /// </summary>
-public class DPTransitionManager : MonoBehaviour
+public class DPTransitionManager : SingletonMonoBehaviour<DPTransitionManager>
 {
-    private static DPTransitionManager instance;
-    public static DPTransitionManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                var obj = new GameObject("_DPTransitionManager");
-                obj.hideFlags = HideFlags.HideAndDontSave;
-
-                instance = obj.AddComponent<DPTransitionManager>();
-                DontDestroyOnLoad(obj);
-            }
-
-            return instance;
-        }
-    }
-
     private DPTransition transition;
     private PostProcessVolume volume;
     private Tween tween;
