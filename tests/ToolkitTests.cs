@@ -410,11 +410,18 @@ public class ToolkitTests : WorldTest
     [Fact]
     public void T28_ActivateObjectWhenVisible_FollowsVisibility()
     {
+        var cam = Make<Camera>("Cam");
+        cam.orthographic = true;
         var v = Make<ActivateObjectWhenVisible>("Enemy");
+        v.IsAlive = false;
+        v.gameObject.AddComponent<SpriteRenderer>();
+        Frames(1);
         Assert.True(v.IsAlive);
-        v.SendMessage("OnBecameInvisible");
+        v.transform.position = new Vector3(20, 0, 0);
+        Frames(1);
         Assert.False(v.IsAlive);
-        v.SendMessage("OnBecameVisible");
+        v.transform.position = new Vector3(0, 4, 0);
+        Frames(1);
         Assert.True(v.IsAlive);
     }
 

@@ -47,6 +47,12 @@ namespace UnityEngine
             return new Vector3((local.x / (h * aspect) + 1f) * 0.5f * pixelWidth, (local.y / h + 1f) * 0.5f * pixelHeight, local.z);
         }
 
+        internal bool Sees(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            return Mathf.Abs(local.x) <= m_OrthographicSize * aspect && Mathf.Abs(local.y) <= m_OrthographicSize;
+        }
+
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));

@@ -19,6 +19,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, double at)> destroyQueue = new List<(Object, double)>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeCall> invokes = new List<InvokeCall>();
+        internal static List<Renderer> visible = new List<Renderer>();
         internal static int buildScene, activeScene = 1;
 
         static readonly Dictionary<Type, MethodInfo[]> magic = new Dictionary<Type, MethodInfo[]>();
@@ -485,6 +486,32 @@ namespace UnityEngine
             }
         }
 
+        // After LateUpdate, as Unity culls: a renderer is visible when its position lies in an orthographic camera's view.
+        static void Cull()
+        {
+            var cams = Camera.cameras.FindAll(c => Object.Alive(c) && c.enabledState && c.orthographic);
+            var now = new List<Renderer>();
+            foreach (var go in objects.ToArray())
+            {
+                foreach (var c in go.comps)
+                {
+                    if (c is Renderer r && r.enabled && go.activeInHierarchy && cams.Exists(cam => cam.Sees(r.transform.position)))
+                    {
+                        now.Add(r);
+                    }
+                }
+            }
+            foreach (var r in visible.FindAll(r => !now.Contains(r) && Object.Alive(r.go)))
+            {
+                r.go.SendMessage("OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
+            }
+            foreach (var r in now.FindAll(r => !visible.Contains(r)))
+            {
+                r.go.SendMessage("OnBecameVisible", null, SendMessageOptions.DontRequireReceiver);
+            }
+            visible = now;
+        }
+
         internal static void Step(float dt)
         {
             Time.Advance(dt);
@@ -529,6 +556,7 @@ namespace UnityEngine
                 }
             }
             RunAll(LateUpdate);
+            Cull();
             RunAll(OnGUI);
             Resume(c => c.kind == Coroutine.EndOfFrame);
             var dead = destroyQueue.FindAll(d => d.at <= now);
@@ -589,6 +617,7 @@ namespace UnityEngine
             Core.behaviours.Clear();
             Core.coroutines.Clear();
             Core.invokes.Clear();
+            Core.visible.Clear();
             Core.destroyQueue.Clear();
             Time.HostReset();
             Input.HostReset();
