@@ -4,7 +4,7 @@
 /// </summary>
 public class Circle : Hitbox
 {
-    public Circle(int radius, int x = 0, int y = 0) : base(radius * 2, radius * 2, x, y)
+    public Circle(int radius) : base(radius * 2, radius * 2, 0, 0)
     {
     }
 

@@ -44,10 +44,6 @@ public class PlayerStateMachine : MonoBehaviour
 
     public void ChangeState(IPlayerState state)
     {
-        // A dead mole stays dead.
-        if (morto)
-            return;
-
         if (currentState != null)
             currentState.ExitState();
 

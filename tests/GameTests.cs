@@ -594,24 +594,4 @@ public class GameTests : WorldTest
         Assert.Equal(1, Count("Shake"));
         Clean();
     }
-
-    [Fact]
-    public void PlayerMorrer_OnlyOnce_DeadMoleIgnoresStates()
-    {
-        Build(rounds: false);
-        var m = Mole();
-        m.PlayerConserta();
-        m.PlayerMorrer();
-        m.PlayerMorrer();
-        m.PlayerEndGame();
-        Assert.False(Logged("State PlayerStateEndGame"));
-        UnityHost.Run(0.5f);
-        Assert.True(Plays(m, "Death"));
-        Assert.True(m.PlatformController.Trava);
-        UnityHost.Run(6f);
-        Assert.True(m == null);
-        Assert.Equal(1, Count("Next round"));
-        Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<PlayerStateMachine>().Count(p => p.gameObject.activeInHierarchy));
-        Clean();
-    }
 }

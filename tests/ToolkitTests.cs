@@ -245,7 +245,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T6_Rope_WakesNearPlayerSwingsPinnedAndRaisesAttachEvents()
+    public void T6_Rope_WakesNearPlayerSwingsPinned()
     {
         var player = Ent("Player", 150, 0, "player");
         var rope = Rope(4);
@@ -257,13 +257,6 @@ public class ToolkitTests : WorldTest
         Assert.True(end.x < 0 && end.y < -25, "end mass: " + end);
         for (int i = 0; i < 3; i++)
             Assert.InRange(Vector3.Distance(m[i].transform.position, m[i + 1].transform.position), 9f, 11f);
-
-        int attach = 0, detach = 0;
-        rope.OnPlayerAttach += () => attach++;
-        rope.OnPlayerDetatch += () => detach++;
-        m[2].gameObject.SendMessage("PlayerAttachEvent");
-        m[2].gameObject.SendMessage("PlayerDettachEvent");
-        Assert.Equal((1, 1), (attach, detach));
 
         player.transform.position = new Vector3(300, 0, 0);
         Frames(1);

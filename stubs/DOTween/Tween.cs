@@ -56,11 +56,6 @@ namespace DG.Tweening
             }
             killed = true;
         }
-
-        public bool IsActive()
-        {
-            return !killed && !completed;
-        }
     }
 
     public class Tweener : Tween

@@ -10,14 +10,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
 
-        public T AddSettings<T>() where T : PostProcessEffectSettings
-        {
-            var effect = CreateInstance<T>();
-            effect.enabled.value = true;
-            AddSettings(effect);
-            return effect;
-        }
-
         public PostProcessEffectSettings AddSettings(PostProcessEffectSettings effect)
         {
             if (settings.Any(s => s.GetType() == effect.GetType()))
@@ -29,12 +21,6 @@ namespace UnityEngine.Rendering.PostProcessing
         public T GetSetting<T>() where T : PostProcessEffectSettings
         {
             return settings.OfType<T>().FirstOrDefault();
-        }
-
-        public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
-        {
-            outSetting = GetSetting<T>();
-            return outSetting != null;
         }
     }
 
@@ -59,7 +45,6 @@ namespace UnityEngine.Rendering.PostProcessing
                     m_Profile = ScriptableObject.CreateInstance<PostProcessProfile>();
                 return m_Profile ?? sharedProfile;
             }
-            set { m_Profile = value; }
         }
 
         void LateUpdate()

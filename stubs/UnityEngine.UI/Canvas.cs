@@ -14,12 +14,10 @@ namespace UnityEngine
         [SerializeField] float _alpha = 1f;
         [SerializeField] bool _interactable = true;
         [SerializeField] bool _blocksRaycasts = true;
-        [SerializeField] bool _ignoreParentGroups;
 
         public float alpha { get { return _alpha; } set { _alpha = System.Math.Clamp(value, 0f, 1f); } }
         public bool interactable { get { return _interactable; } set { _interactable = value; } }
         public bool blocksRaycasts { get { return _blocksRaycasts; } set { _blocksRaycasts = value; } }
-        public bool ignoreParentGroups { get { return _ignoreParentGroups; } set { _ignoreParentGroups = value; } }
     }
 
     public static class RectTransformUtility

@@ -9,17 +9,9 @@ namespace UnityEngine.EventSystems
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
+    public class BaseEventData { }
 
-    public class PointerEventData : BaseEventData
-    {
-        public Vector2 position { get; set; }
-
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-    }
+    public class PointerEventData : BaseEventData { }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
@@ -49,7 +41,6 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject currentSelectedGameObject { get { return selected; } }
-        public bool alreadySelecting { get { return selecting; } }
 
         void OnEnable()
         {
@@ -63,7 +54,7 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            SetSelectedGameObject(selected, new BaseEventData(this));
+            SetSelectedGameObject(selected, new BaseEventData());
         }
 
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)

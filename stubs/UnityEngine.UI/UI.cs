@@ -32,47 +32,20 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        [SerializeField] bool _interactable = true;
-
-        public bool interactable { get { return _interactable; } set { _interactable = value; } }
-
-        // False when not interactable itself or when an enabled CanvasGroup on it or a parent (up to one that ignores its parents) is not interactable.
+        // False when an enabled CanvasGroup on it or a parent is not interactable.
         public virtual bool IsInteractable()
         {
-            if (!_interactable)
-            {
-                return false;
-            }
             for (Transform t = transform; t != null; t = t.parent)
             {
-                bool stop = false;
                 foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
                 {
-                    if (!g.enabled)
-                    {
-                        continue;
-                    }
-                    if (!g.interactable)
+                    if (g.enabled && !g.interactable)
                     {
                         return false;
                     }
-                    stop |= g.ignoreParentGroups;
-                }
-                if (stop)
-                {
-                    break;
                 }
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            EventSystem es = EventSystem.current;
-            if (es != null && !es.alreadySelecting)
-            {
-                es.SetSelectedGameObject(gameObject);
-            }
         }
     }
 
@@ -87,26 +60,9 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool> { }
-
         [SerializeField] bool _isOn = true;
-        ToggleEvent _onValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
-
-        public bool isOn
-        {
-            get { return _isOn; }
-            set
-            {
-                if (_isOn == value)
-                {
-                    return;
-                }
-                _isOn = value;
-                _onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn { get { return _isOn; } set { _isOn = value; } }
     }
 
     public class InputField : Selectable

@@ -33,33 +33,12 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
-
         public Shader shader { get; set; }
 
         public Material(Shader shader)
         {
             this.shader = shader;
         }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            props = new Dictionary<string, object>(source.props);
-        }
-
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-
-        T Get<T>(string name) => props.TryGetValue(name, out var v) && v is T t ? t : default;
-        public void SetFloat(string name, float value) => props[name] = value;
-        public void SetInt(string name, int value) => props[name] = (float)value;
-        public void SetColor(string name, Color value) => props[name] = value;
-        public void SetVector(string name, Vector4 value) => props[name] = value;
-        public float GetFloat(string name) => Get<float>(name);
-        public int GetInt(string name) => (int)Get<float>(name);
-        public Color GetColor(string name) => Get<Color>(name);
-        public Vector4 GetVector(string name) => Get<Vector4>(name);
     }
 
     public class Mesh : Object

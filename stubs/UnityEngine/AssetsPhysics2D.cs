@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         [SerializeField] int m_Mask;
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
     }
@@ -60,10 +58,7 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public float fraction { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -100,9 +95,8 @@ namespace UnityEngine
             {
                 box.GetBox(out var min, out var max);
                 float tmin = 0f, tmax = distance;
-                var n = new Vector2(-dx, -dy);
-                if (!Slab(origin.x, dx, min.x, max.x, ref tmin, ref tmax, ref n, true)
-                    || !Slab(origin.y, dy, min.y, max.y, ref tmin, ref tmax, ref n, false)
+                if (!Slab(origin.x, dx, min.x, max.x, ref tmin, ref tmax)
+                    || !Slab(origin.y, dy, min.y, max.y, ref tmin, ref tmax)
                     || tmin >= bestT)
                 {
                     continue;
@@ -112,15 +106,13 @@ namespace UnityEngine
                 {
                     collider = box,
                     point = new Vector2(origin.x + dx * tmin, origin.y + dy * tmin),
-                    normal = n,
                     distance = tmin,
-                    fraction = float.IsInfinity(distance) || distance == 0f ? 0f : tmin / distance,
                 };
             }
             return best;
         }
 
-        static bool Slab(float o, float d, float min, float max, ref float tmin, ref float tmax, ref Vector2 normal, bool isX)
+        static bool Slab(float o, float d, float min, float max, ref float tmin, ref float tmax)
         {
             if (Mathf.Abs(d) < 1e-8f)
             {
@@ -131,11 +123,7 @@ namespace UnityEngine
             {
                 (t1, t2) = (t2, t1);
             }
-            if (t1 > tmin)
-            {
-                tmin = t1;
-                normal = isX ? new Vector2(-Mathf.Sign(d), 0f) : new Vector2(0f, -Mathf.Sign(d));
-            }
+            tmin = Mathf.Max(tmin, t1);
             tmax = Mathf.Min(tmax, t2);
             return tmin <= tmax;
         }

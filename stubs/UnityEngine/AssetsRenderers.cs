@@ -10,34 +10,12 @@ namespace UnityEngine
         [SerializeField] Material m_Material;
         [SerializeField] string m_SortingLayerName = "Default";
         [SerializeField] int m_SortingOrder;
-        Material instance;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
 
-        public Material sharedMaterial
-        {
-            get => m_Material;
-            set
-            {
-                m_Material = value;
-                instance = null;
-            }
-        }
-
-        public Material material
-        {
-            get
-            {
-                if (instance == null && m_Material != null)
-                {
-                    instance = m_Material = new Material(m_Material) { name = m_Material.name + " (Instance)" };
-                }
-                return m_Material;
-            }
-            set => sharedMaterial = value;
-        }
+        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
     }
 
     public class SpriteRenderer : Renderer
@@ -86,8 +64,7 @@ namespace UnityEngine
         [SerializeField] AnimatorUpdateMode m_UpdateMode;
         string state;
 
-        public AnimatorUpdateMode updateMode { get => m_UpdateMode; set => m_UpdateMode = value; }
-        public float speed { get; set; } = 1f;
+        public AnimatorUpdateMode updateMode { set => m_UpdateMode = value; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => state = stateName;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
@@ -97,11 +74,7 @@ namespace UnityEngine
     {
         [SerializeField] bool m_EmissionEnabled = true;
 
-        public bool isPlaying { get; private set; } = true;
         public EmissionModule emission => new EmissionModule(this);
-
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
 
         public struct EmissionModule
         {
@@ -124,16 +97,14 @@ namespace UnityEngine
         internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static RigidbodyStepper stepper;
 
-        Vector3 m_Velocity, m_AngularVelocity;
+        Vector3 m_AngularVelocity;
 
         public Rigidbody()
         {
             bodies.Add(this);
         }
 
-        public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; Wake(); } }
         public Vector3 angularVelocity { get => m_AngularVelocity; set { m_AngularVelocity = value; Wake(); } }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         static void Wake()
         {
@@ -154,7 +125,6 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                b.transform.position += b.m_Velocity * dt;
                 float speed = b.m_AngularVelocity.magnitude;
                 if (speed > 0f)
                 {

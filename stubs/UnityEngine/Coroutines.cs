@@ -13,41 +13,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0)
-                {
-                    until = Time.unscaledD + waitTime;
-                }
-                if (Time.unscaledD < until)
-                {
-                    return true;
-                }
-                until = -1;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
 
     public sealed class Coroutine : YieldInstruction
     {

@@ -63,7 +63,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var need in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (var need in new[] { rc.m_Type0, rc.m_Type1 })
                 {
                     if (need != null && !need.IsAbstract && GetComponent(need) == null)
                     {
@@ -157,8 +157,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {

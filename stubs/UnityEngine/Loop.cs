@@ -573,8 +573,6 @@ namespace UnityEngine
     {
         public static readonly List<string> Logs = new List<string>();
 
-        public static Vector3 MousePosition { get => Input.mouse; set => Input.mouse = value; }
-
         public static void Step(float dt) => Core.Step(dt);
 
         public static void Run(float seconds, float dt = 1f / 60f)

@@ -27,7 +27,6 @@ namespace UnityEngine
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Sign(float f) => f >= 0 ? 1 : -1;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
 
         // Unity rounds half to even, as System.Math.Round does.
@@ -36,7 +35,6 @@ namespace UnityEngine
         public static float Floor(float f) => (float)Math.Floor(f);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
         public static float MoveTowards(float current, float target, float maxDelta) =>
             Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         public static bool Approximately(float a, float b) =>
@@ -49,36 +47,21 @@ namespace UnityEngine
         float m_X, m_Y, m_Width, m_Height;
 
         public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-
-        public static Rect zero => new Rect(0, 0, 0, 0);
 
         public float x { get => m_X; set => m_X = value; }
         public float y { get => m_Y; set => m_Y = value; }
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public Vector2 position { get => new Vector2(m_X, m_Y); set { m_X = value.x; m_Y = value.y; } }
-        public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
-        public Vector2 center
-        {
-            get => new Vector2(m_X + m_Width / 2f, m_Y + m_Height / 2f);
-            set { m_X = value.x - m_Width / 2f; m_Y = value.y - m_Height / 2f; }
-        }
-        public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-        public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
+        public Vector2 size => new Vector2(m_Width, m_Height);
+        public Vector2 min => new Vector2(xMin, yMin);
+        public Vector2 max => new Vector2(xMax, yMax);
 
-        // Setting one edge keeps the opposite edge where it was.
-        public float xMin { get => Math.Min(m_X, m_X + m_Width); set { float r = xMax; m_X = value; m_Width = r - value; } }
-        public float yMin { get => Math.Min(m_Y, m_Y + m_Height); set { float t = yMax; m_Y = value; m_Height = t - value; } }
-        public float xMax { get => Math.Max(m_X, m_X + m_Width); set => m_Width = value - m_X; }
-        public float yMax { get => Math.Max(m_Y, m_Y + m_Height); set => m_Height = value - m_Y; }
+        public float xMin => Math.Min(m_X, m_X + m_Width);
+        public float yMin => Math.Min(m_Y, m_Y + m_Height);
+        public float xMax => Math.Max(m_X, m_X + m_Width);
+        public float yMax => Math.Max(m_Y, m_Y + m_Height);
 
-        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-        public bool Contains(Vector3 p) => Contains((Vector2)p);
-
-        public static bool operator ==(Rect a, Rect b) => a.m_X == b.m_X && a.m_Y == b.m_Y && a.m_Width == b.m_Width && a.m_Height == b.m_Height;
-        public static bool operator !=(Rect a, Rect b) => !(a == b);
-        public override bool Equals(object o) => o is Rect r && this == r;
+        public override bool Equals(object o) => o is Rect r && m_X == r.m_X && m_Y == r.m_Y && m_Width == r.m_Width && m_Height == r.m_Height;
         public override int GetHashCode() => HashCode.Combine(m_X, m_Y, m_Width, m_Height);
         public override string ToString() =>
             "(x:" + Mathf.F(m_X) + ", y:" + Mathf.F(m_Y) + ", width:" + Mathf.F(m_Width) + ", height:" + Mathf.F(m_Height) + ")";
@@ -105,9 +88,6 @@ namespace UnityEngine
             m_Normal = inNormal.normalized;
             m_Distance = -Vector3.Dot(m_Normal, inPoint);
         }
-
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
 
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
 

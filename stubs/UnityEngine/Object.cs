@@ -76,20 +76,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Core.Clone(original, null, false, null);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Core.Clone(original, parent, worldPositionStays, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Core.Clone(original, parent, true, t => { t.position = position; t.rotation = rotation; });
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             var all = FindObjectsOfType<T>();

@@ -43,8 +43,6 @@ namespace UnityEngine.Rendering
         public bool Equals(RenderTargetIdentifier other) => type == other.type && nameID == other.nameID && ReferenceEquals(texture, other.texture);
         public override bool Equals(object obj) => obj is RenderTargetIdentifier other && Equals(other);
         public override int GetHashCode() => HashCode.Combine(type, nameID, texture);
-        public static bool operator ==(RenderTargetIdentifier a, RenderTargetIdentifier b) => a.Equals(b);
-        public static bool operator !=(RenderTargetIdentifier a, RenderTargetIdentifier b) => !a.Equals(b);
 
         public override string ToString()
         {
@@ -64,9 +62,6 @@ namespace UnityEngine.Rendering
     {
         public readonly List<string> Commands = new List<string>();
 
-        public string name { get; set; } = "";
-
-        public void Clear() => Commands.Clear();
         public void BeginSample(string name) => Commands.Add("BeginSample " + name);
         public void EndSample(string name) => Commands.Add("EndSample " + name);
 
@@ -77,8 +72,6 @@ namespace UnityEngine.Rendering
 
         public void ReleaseTemporaryRT(int nameID) => Commands.Add($"ReleaseTemporaryRT {new RenderTargetIdentifier(nameID)}");
         public void SetRenderTarget(RenderTargetIdentifier rt) => Commands.Add($"SetRenderTarget {rt}");
-        public void SetGlobalTexture(string name, RenderTargetIdentifier value) => Commands.Add($"SetGlobalTexture {name} {value}");
-        public void SetGlobalTexture(int nameID, RenderTargetIdentifier value) => SetGlobalTexture(new RenderTargetIdentifier(nameID).ToString(), value);
 
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f)
         {

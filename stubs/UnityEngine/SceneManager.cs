@@ -12,14 +12,12 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             finish();
             progress = 1f;
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 }
@@ -32,8 +30,6 @@ namespace UnityEngine.SceneManagement
     {
         internal int handle;
         internal string sceneName;
-
-        public string name => sceneName;
     }
 
     public static class SceneManager

@@ -18,7 +18,7 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value.x, value.y, value.z); }
 
         public Vector3 position
         {
@@ -32,10 +32,8 @@ namespace UnityEngine
             set => m_LocalRotation = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
         public Vector3 lossyScale => parentTr == null ? m_LocalScale : Mul(parentTr.lossyScale, m_LocalScale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
 
         public Transform parent { get => parentTr; set => SetParent(value, true); }
@@ -164,30 +162,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get => m_AnchorMax; set { var a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
         public Vector2 pivot { get => m_Pivot; set { var a = anchoredPosition; m_Pivot = value; anchoredPosition = a; } }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - m_SizeDelta * m_Pivot;
-            set
-            {
-                Vector2 d = value - offsetMin;
-                Vector2 a = anchoredPosition;
-                m_SizeDelta -= d;
-                anchoredPosition = a + d * (Vector2.one - m_Pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + m_SizeDelta * (Vector2.one - m_Pivot);
-            set
-            {
-                Vector2 d = value - offsetMax;
-                Vector2 a = anchoredPosition;
-                m_SizeDelta += d;
-                anchoredPosition = a + d * m_Pivot;
-            }
-        }
 
         public Rect rect
         {
