@@ -49,8 +49,8 @@ namespace UnityEngine
 
         internal bool Sees(Vector3 position)
         {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            return Mathf.Abs(local.x) <= m_OrthographicSize * aspect && Mathf.Abs(local.y) <= m_OrthographicSize;
+            Vector3 p = WorldToScreenPoint(position);
+            return p.x >= 0f && p.x <= pixelWidth && p.y >= 0f && p.y <= pixelHeight;
         }
 
         public Ray ScreenPointToRay(Vector3 position)

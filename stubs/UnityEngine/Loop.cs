@@ -19,7 +19,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, double at)> destroyQueue = new List<(Object, double)>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeCall> invokes = new List<InvokeCall>();
-        internal static List<Renderer> visible = new List<Renderer>();
+        internal static HashSet<Renderer> visible = new HashSet<Renderer>();
         internal static int buildScene, activeScene = 1;
 
         static readonly Dictionary<Type, MethodInfo[]> magic = new Dictionary<Type, MethodInfo[]>();
@@ -490,26 +490,37 @@ namespace UnityEngine
         static void Cull()
         {
             var cams = Camera.cameras.FindAll(c => Object.Alive(c) && c.enabledState && c.orthographic);
-            var now = new List<Renderer>();
-            foreach (var go in objects.ToArray())
+            var now = new HashSet<Renderer>();
+            foreach (var go in objects)
             {
+                if (!go.activeInHierarchy)
+                {
+                    continue;
+                }
                 foreach (var c in go.comps)
                 {
-                    if (c is Renderer r && r.enabled && go.activeInHierarchy && cams.Exists(cam => cam.Sees(r.transform.position)))
+                    if (c is Renderer r && r.enabled && cams.Exists(cam => cam.Sees(r.transform.position)))
                     {
                         now.Add(r);
                     }
                 }
             }
-            foreach (var r in visible.FindAll(r => !now.Contains(r) && Object.Alive(r.go)))
-            {
-                r.go.SendMessage("OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
-            }
-            foreach (var r in now.FindAll(r => !visible.Contains(r)))
-            {
-                r.go.SendMessage("OnBecameVisible", null, SendMessageOptions.DontRequireReceiver);
-            }
+            var was = visible;
             visible = now;
+            foreach (var r in was)
+            {
+                if (!now.Contains(r) && Object.Alive(r.go))
+                {
+                    r.go.SendMessage("OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            foreach (var r in now)
+            {
+                if (!was.Contains(r))
+                {
+                    r.go.SendMessage("OnBecameVisible", null, SendMessageOptions.DontRequireReceiver);
+                }
+            }
         }
 
         internal static void Step(float dt)
