@@ -104,7 +104,6 @@ public class BriverenOSCTest : MonoBehaviour
         if (! Int32.TryParse(PlayerPrefs.GetString("VAL_RefreshRate", "30"), out startRefreshRate)) {
             startRefreshRate = DefaultRefreshRate;
         }
-        startRefreshRate = DefaultRefreshRate;
         refreshRate = startRefreshRate;
 
         if (Gyroscope.current != null) {
@@ -166,7 +165,6 @@ public class BriverenOSCTest : MonoBehaviour
             if (! Int32.TryParse(x, out refreshRate)) {
                 refreshRate = DefaultRefreshRate;
             }
-            refreshRate = DefaultRefreshRate;
             if (Gyroscope.current != null) {
                 Gyroscope.current.samplingFrequency = refreshRate;
             }
@@ -212,6 +210,7 @@ public class BriverenOSCTest : MonoBehaviour
 
     void OnDestroy()
     {
+        oscClient?.Dispose();
         // Turns off the devices that Start enabled, so sampling stops once this object is gone.
         if (Gyroscope.current != null) {
             InputSystem.DisableDevice(Gyroscope.current);
@@ -465,10 +464,10 @@ public class BriverenOSCTest : MonoBehaviour
 
             }
 
-            // The wait between sends is 1 / DefaultRefreshRate seconds, so 30 gives about 0.033 s.
-            // DefaultRefreshRate must stay above zero: 1f / 0 is positive infinity and the
-            // coroutine would never resume.
-            yield return new WaitForSeconds((float) 1f / DefaultRefreshRate);
+            // The wait between sends is 1 / refreshRate seconds, so 30 gives about 0.033 s. A rate
+            // below 1 waits as 1 would: 1f / 0 is positive infinity and the coroutine would never
+            // resume.
+            yield return new WaitForSeconds((float) 1f / Mathf.Max(1, refreshRate));
         }
     }
 }

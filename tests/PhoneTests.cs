@@ -83,6 +83,10 @@ public class PhoneTests : WorldTest
         Assert.InRange(gyro.Count, 25, 31);
         Assert.Equal(gyro.Count, got.Count);
         Assert.Equal(new[] { 1f, 2f, 3f }, new[] { 24, 28, 32 }.Select(i => BinaryPrimitives.ReadSingleBigEndian(gyro[0].AsSpan(i))));
+        Get<InputField>(app, "InputRefreshRate").text = "10";   // the typed rate sets sampling and sending
+        Assert.Equal(10, UnityEngine.InputSystem.Gyroscope.current.samplingFrequency);
+        Frames(60);
+        Assert.InRange(Drain(rx).Count, 9, 12);
         connect.onClick.Invoke();
         Assert.Equal("Connect", label.text);
         Frames(10);
@@ -107,12 +111,16 @@ public class PhoneTests : WorldTest
         address.text = "127.0.0.1";
         Get<InputField>(app, "InputPlayerPrefix").text = "P3";
         Get<Toggle>(app, "ToggleGyroscope").isOn = false;
+        Get<InputField>(app, "InputRefreshRate").text = "20";
         UnityEngine.Object.Destroy(app.gameObject);
         Frames(1);
         Assert.False(UnityEngine.InputSystem.Gyroscope.current.enabled);
         UnityHost.Reset();
         UnityHost.SetPlayerPrefsFile(prefsFile);
+        UnityHost.SetSensor("Gyroscope", 0, 0, 0);
         app = App(out _);
+        Frames(1);
+        Assert.Equal(20, UnityEngine.InputSystem.Gyroscope.current.samplingFrequency);
         Assert.Equal(("127.0.0.1", "Invalid Port", "P3"), (Get<InputField>(app, "InputAddress").text, Get<InputField>(app, "InputPort").text, Get<InputField>(app, "InputPlayerPrefix").text));
         Assert.True(!Get<Toggle>(app, "ToggleGyroscope").isOn && Get<Toggle>(app, "ToggleAccelerometer").isOn);
     }
