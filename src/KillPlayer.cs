@@ -1,13 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// There is no latch here. Every frame of overlap calls PlayerMorrer again and starts another
-/// blink.
+/// Each mole that touches it dies once and starts one blink, however many frames they overlap.
 /// </summary>
 public class KillPlayer : MonoBehaviour
 {
 
     private DPEntity dpe;
+
+    private PlayerStateMachine ultimaVitima;
 
     [SerializeField]
     private SpriteRenderer sp;
@@ -28,8 +29,9 @@ public class KillPlayer : MonoBehaviour
         if (obj != null)
         {
             var psm = obj.GetComponent<PlayerStateMachine>();
-            if (psm != null) 
+            if (psm != null && psm != ultimaVitima) 
             {
+                ultimaVitima = psm;
                 psm.PlayerMorrer();
                 StartCoroutine(blink());
             }

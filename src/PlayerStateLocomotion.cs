@@ -34,7 +34,7 @@ public class PlayerStateLocomotion : PlayerState
         this.player = player;
 
 
-        // Unlike the sensor handlers, these two subscriptions are not removed in ExitState.
+        // Removed again in ExitState, as the sensor handlers are.
         this.player.PlatformController.OnJumpAction += PlatformController_OnAirJumpAction;
         this.player.PlatformController.OnHitGround += PlatformController_OnHitGround;
 
@@ -233,6 +233,8 @@ public class PlayerStateLocomotion : PlayerState
         SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputGyroscope -= Instance_OnPhoneInputGyroscope;
         SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputLinearAccelerationSensor -= Instance_OnPhoneInputLinearAccelerationSensor;
         SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputAccelerometer -= DetectShake;
+        this.player.PlatformController.OnJumpAction -= PlatformController_OnAirJumpAction;
+        this.player.PlatformController.OnHitGround -= PlatformController_OnHitGround;
     }
 
 

@@ -269,6 +269,9 @@ public class GameTests : WorldTest
         Assert.False(m.PlatformController.Trava);
         Assert.Equal(-40f, m.transform.position.y);
         Assert.True(m.transform.position.x > x + 10);
+        phone.PhoneInputLinearAccelerationSensor(0f, 0f, -5f);
+        Frames(3);
+        Assert.Equal(1, Count("Jump anim"));          // the first run's handlers left with it
         Clean();
     }
 
