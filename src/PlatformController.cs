@@ -452,20 +452,8 @@ public class PlatformController : MonoBehaviour
 		startPositionGrid = transform.position;
 		tGrid = 0f;
 
-        // Applies the same single-axis-to-diagonal mapping as FixedUpdate, because inputGrid is
-        // raw input.
-        if(IsDiagonalMovement)
-        {
-            if (inputGrid.x > 0 && inputGrid.y == 0)
-                inputGrid.y = 1;
-            else if (inputGrid.x < 0 && inputGrid.y == 0)
-                inputGrid.y = -1;
-            else if (inputGrid.x == 0 && inputGrid.y > 0)
-                inputGrid.x = -1;
-            else if (inputGrid.x == 0 && inputGrid.y < 0)
-                inputGrid.x = 1;
-        }
-
+        // inputGrid already holds FixedUpdate's diagonal mapping and was checked for walls, so the
+        // step goes exactly there.
 		endPositionGrid = new Vector3(startPositionGrid.x + System.Math.Sign(inputGrid.x) * GridSizeX, startPositionGrid.y + System.Math.Sign(inputGrid.y) * GridSizeY, startPositionGrid.z);
 
 		if (OnGridMoveStart != null)
@@ -1600,13 +1588,13 @@ public class PlatformController : MonoBehaviour
 
 	/// <summary>
 	/// Without reset, unlocking more times than locking pushes the count below zero, and Trava then
-	/// stays false until the count comes back through zero.
+	/// stays false until the count comes back through zero. With reset it unlocks at once.
 	/// </summary>
 	public void DestravaControle(bool reset = false)
 	{
 		NumTraves--;
 
-		if (NumTraves == 0)
+		if (NumTraves == 0 || reset)
 			Trava = false;
 
         if (reset)

@@ -616,6 +616,12 @@ public class ControllerTests : WorldTest
         Tap(KeyCode.RightArrow);
         Ticks(40);
         Assert.Equal(new Vector3(24, 12, 0), Pos(pc));
+        UnityHost.Reset();
+        pc = TopDown();
+        pc.IsDiagonalMovement = pc.isTopDownGrid = true;
+        Tap(KeyCode.RightArrow);                      // (1, 1) without diagonals keeps Y: one cell up, where the wall check looked
+        Ticks(40);
+        Assert.Equal(new Vector3(0, 12, 0), Pos(pc));
     }
 
     // ---- T11 locks
@@ -658,8 +664,9 @@ public class ControllerTests : WorldTest
         pc.TravaControle();
         Assert.False(pc.Trava);
         pc.TravaControle();
+        pc.TravaControle();
         Assert.True(pc.Trava);
-        pc.DestravaControle(true);
+        pc.DestravaControle(true);                    // unlocks nested locks at once
         Assert.False(pc.Trava);
         pc.TravaControle();
         Assert.True(pc.Trava);
