@@ -570,10 +570,11 @@ public partial class DPScreenManager : MonoBehaviour
 						(lastOpenedScreen.lastSelected != null) ? lastOpenedScreen.lastSelected :
 						FindFirstEnabledSelectable (lastOpenedScreen.screen.gameObject );
 
-					if(firstSelected == null)
+					if(firstSelected == null && lastOpenedScreen.screen.defaultFirstSelected != null)
 						firstSelected = lastOpenedScreen.screen.defaultFirstSelected.gameObject;
 
-					Debug.Log( "Last Selected: " + firstSelected.gameObject.name );
+					// With none of them, the selection is cleared.
+					Debug.Log( "Last Selected: " + (firstSelected != null ? firstSelected.name : "none") );
 
 					SetSelected (firstSelected);
 				}else {

@@ -51,6 +51,14 @@ public class DPTooltip : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
 		goTooltip = DPScreenManager.Instance.ShowTooltip(transform, tooltipText, textColor, bgColor, offset, InvertTooltipSide);
 	}
 
+	// A control disabled or destroyed while hovered or selected gets no exit or deselect, so its
+	// tooltip is hidden here.
+	void OnDisable()
+	{
+		entered = false;
+		OnDeselect(null);
+	}
+
 	public void OnDeselect(BaseEventData eventData)
 	{
 		if (goTooltip != null)

@@ -60,7 +60,7 @@ public class LoadSceneManager : MonoBehaviour {
     private void Update() {
         // Attach the action to fade out only if we got to manually activate the sceen per
         // scene loading parameters and the loading is done
-        if (manualActivation && Input.anyKeyDown && !finishedLoading) {
+        if (manualActivation && DPLoadScreen.Instance.Progress == 100 && Input.anyKeyDown && !finishedLoading) {
             finishedLoading = true; // We don't want this to be executed twice
             HidePressKeyGroup();
             FadeOut();

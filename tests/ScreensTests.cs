@@ -189,6 +189,14 @@ public class ScreensTests : WorldTest
         Frames(25);
         Assert.False(dlg.gameObject.activeSelf);
         Assert.Equal(Find<Button>(main, "Start").gameObject, events.currentSelectedGameObject);
+        main.defaultFirstSelected = null;
+        Find<Button>(main, "Start").gameObject.SetActive(false);   // nothing left to focus: the selection is cleared
+        m.ShowDialog("Ask", new DPDialogOptions("Third", "m"), null);
+        Frames(25);
+        yes.onClick.Invoke();
+        Frames(25);
+        Assert.False(dlg.gameObject.activeSelf);
+        Assert.Null(events.currentSelectedGameObject);
     }
 
     [Fact]
@@ -219,6 +227,11 @@ public class ScreensTests : WorldTest
         events.SetSelectedGameObject(Find<Button>(main, "Start").gameObject);
         Frames(20);
         Assert.Equal(0, tips.childCount);
+        other.OnPointerEnter(null);
+        other.gameObject.SetActive(false);            // disabled while hovered: no exit comes
+        Frames(20);
+        Assert.Equal(0, tips.childCount);
+        other.gameObject.SetActive(true);
         other.OnPointerEnter(null);
         m.ShowScreen("Options");
         Frames(20);
@@ -301,6 +314,8 @@ public class ScreensTests : WorldTest
     {
         Loading(out _, out _, out var loading, out var press);
         DPLoadScreen.Instance.LoadLevel("Next", true);
+        Frames(1);
+        UnityHost.Press(KeyCode.Space);               // before the load is ready: ignored
         Frames(180);
         Assert.True(press.alpha == 1 && loading.alpha == 0);
         Assert.Null(GameObject.Find("NextRoot"));
