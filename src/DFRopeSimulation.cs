@@ -115,8 +115,9 @@ public class DFRopeSimulation : DPSimulation
     {
         base.Simulate();
         // Pinning after integration makes mass 0 follow the parent each step, ignoring its own
-        // forces.
+        // forces, so it keeps no velocity of its own either.
         masses[0].transform.position = this.transform.position;
+        masses[0].Velocity = Vector3.zero;
     }
 
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 [AddComponentMenu("DRATEREX/DRATEREX Engine")]
@@ -98,7 +99,7 @@ public class DPEngine : MonoBehaviour
 	/// </summary>
 	public static int uniqueTypes
 	{
-		get { return _typeCount.Keys.Count; }
+		get { return _typeCount.Values.Count(c => c > 0); }
 	}
 
 	/// <summary>
@@ -157,8 +158,8 @@ public class DPEngine : MonoBehaviour
 
 		// decrement count
 		if ( _typeCount.ContainsKey(e.type) ) {
-			// The count only decreases, so a type with zero entities stays a key and is still
-			// counted by uniqueTypes.
+			// The count only decreases, so a type with zero entities stays a key; uniqueTypes
+			// skips those.
 			_typeCount[e.type]--;
 		}
 	}
@@ -183,6 +184,7 @@ public class DPEngine : MonoBehaviour
 
 	public static void AddEntity(DPEntity dpe) {
 		entities.Add(dpe);
+		_classCount[dpe.GetType()] = ClassCount(dpe.GetType()) + 1;
 		// Entities without a type or name are kept in the list but are not reachable through the
 		// lookups.
 		if ( dpe.type != null )
@@ -193,6 +195,9 @@ public class DPEngine : MonoBehaviour
 	
 	public static void RemoveEntity(DPEntity dpe) {
 		entities.Remove(dpe);
+		// Once OnDisable has cleared the counts, entities still being removed leave them alone.
+		if ( _classCount.ContainsKey(dpe.GetType()) )
+			_classCount[dpe.GetType()]--;
 
 		if ( dpe.type != null )
 			RemoveType(dpe);

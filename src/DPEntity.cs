@@ -506,11 +506,14 @@ using UnityEngine;
 		/// <param name="maxEntities">Max entities to place into the array.</param>
 		public int CollideTypesIntoArray(string[] types, float x, float y, DPEntity[] array, int maxEntities = 30)
 		{
-			// Each type call writes from index 0 again, so later types overwrite earlier results
-			// while the counts add up; the total can exceed the filled slots.
+			// Each type is collected into a scratch array and appended after the earlier types'
+			// results, up to maxEntities in all.
 			int amount = 0;
+			DPEntity[] found = new DPEntity[maxEntities];
 			foreach (string type in types) {
-				amount += CollideIntoArray (type, x, y, array, maxEntities);
+				int count = CollideIntoArray (type, x, y, found, maxEntities - amount);
+				System.Array.Copy (found, 0, array, amount, count);
+				amount += count;
 			}
 			return amount;
 		}
@@ -582,9 +585,9 @@ using UnityEngine;
 				var xstep = (x0 < x1 ? 1 : -1);
 				while (x0 != x1)
 				{
-					// a starts at -1 so the start pixel is skipped; after that a move is issued on
-					// every step.
-					if (a == precision || a > 0)
+					// a starts at -1 so the start pixel is skipped; after that a move is issued
+					// every precision steps.
+					if (a >= precision)
 					{
 						if (steep)
 						{
@@ -617,6 +620,11 @@ using UnityEngine;
 					MoveBy(x0 - this.x, y0 - this.y, solidTypes,true);
 				}
 			}
+			else
+			{
+				// Without solid types the whole-pixel move is done directly.
+				MoveBy(x, y);
+			}
 		}
 		public void MoveByBraseham(float x, float y, string[] solidTypes = null, int precision = 1)
 		{
@@ -647,7 +655,7 @@ using UnityEngine;
 				var xstep = (x0 < x1 ? 1 : -1);
 				while (x0 != x1)
 				{
-					if (a == precision || a > 0)
+					if (a >= precision)
 					{
 						if (steep)
 						{

@@ -184,9 +184,10 @@ public class DPFogOfWar2D : MonoBehaviour
 
             vertices[i + 1] = vertexPos + vertexPos.normalized*maskCutawayDst;
 
-            // With FadeColor, brightness falls linearly with distance, so a vertex at half of
-            // viewRadius gets half of colorIntensity.
-            colors[i + 1] = FadeColor ? Color.white*colorIntensity*(1.0f-vertices[i + 1].magnitude/viewRadius) : Color.white*colorIntensity;
+            // With FadeColor, brightness falls linearly with the view point's distance (before the
+            // cutaway) over the drawn radius, so a point at half of it gets half of colorIntensity;
+            // a zero radius gives no colour.
+            colors[i + 1] = FadeColor ? Color.white*colorIntensity*(_viewRadius > 0 ? 1.0f-vertexPos.magnitude/_viewRadius : 0) : Color.white*colorIntensity;
             
 
             // Fan triangles (0, i+1, i+2) join consecutive points to the centre, so n points give

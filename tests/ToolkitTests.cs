@@ -57,6 +57,8 @@ public class ToolkitTests : WorldTest
         var a = Ent("A", 0, 0, "solid");
         var b = Ent("B", 20, 0, "solid");
         var p = Ent("P", -30, 0, "hero");
+        var w = Ent("W", 0, 5, "wall");
+        Assert.Equal(4u, DPEngine.ClassCount(typeof(DPEntity)));
         Assert.Equal(2u, DPEngine.TypeCount("solid"));
         Assert.Same(b, DPEngine.TypeFirst("solid"));
         Assert.Same(a, DPEngine.GetInstance("A"));
@@ -69,6 +71,8 @@ public class ToolkitTests : WorldTest
         var arr = new DPEntity[4];
         Assert.Equal(1, p.CollideIntoArray("solid", 15, 0, arr, 4));
         Assert.Same(b, arr[0]);
+        Assert.Equal(2, p.CollideTypesIntoArray(new[] { "solid", "wall" }, 0, 0, arr, 4));   // each type appended
+        Assert.Equal(new[] { a, w }, arr.Take(2));
         Assert.Same(a, p.CollideNormal("solid", -9, 0, out Vector3 n));
         Assert.Equal(new Vector3(-1, 0, 0), n);
         Assert.Equal(-30f, p.x);
@@ -85,6 +89,9 @@ public class ToolkitTests : WorldTest
         Frames(1);
         Assert.Equal(1u, DPEngine.TypeCount("solid"));
         Assert.Null(DPEngine.GetInstance("A"));
+        Assert.Equal(3u, DPEngine.ClassCount(typeof(DPEntity)));
+        b.MoveByBraseham2(3, 0);                      // no solid types: moved directly
+        Assert.Equal(23f, b.x);
         b.type = "wall";
         Assert.Equal(0u, DPEngine.TypeCount("solid"));
         Assert.Null(DPEngine.TypeFirst("solid"));
@@ -252,7 +259,7 @@ public class ToolkitTests : WorldTest
         Frames(180);                                  // a 30-unit rope held level swings down past the bottom
         var m = rope.masses;
         Assert.Equal(4, m.Length);
-        Assert.Equal(Vector3.zero, m[0].transform.position);
+        Assert.Equal((Vector3.zero, Vector3.zero), (m[0].transform.position, m[0].Velocity));
         var end = m[3].transform.position;
         Assert.True(end.x < 0 && end.y < -25, "end mass: " + end);
         for (int i = 0; i < 3; i++)
@@ -373,6 +380,7 @@ public class ToolkitTests : WorldTest
         var fog = Make<DPFogOfWar2D>("Fog");
         fog.viewRadius = 10;
         Set(fog, "obstacleMask", (LayerMask)(1 << 8));
+        Set(fog, "FadeColor", true);
         Frames(1);
         var mesh = fog.GetComponent<MeshFilter>().mesh;
         var v = mesh.vertices;
@@ -397,6 +405,7 @@ public class ToolkitTests : WorldTest
         Assert.Equal(new[] { 0f, 6f }, heard);
         Frames(1, 1f);                                 // the drawn radius eases at 1 unit a second
         Assert.True(Mathf.Abs(fog.GetComponent<MeshFilter>().mesh.vertices[1].magnitude - 9) < 1e-3f);
+        Assert.All(fog.GetComponent<MeshFilter>().mesh.colors.Take(points + 1), c => Assert.InRange(c.r, -1e-4f, 1f));   // faded over the drawn radius
         Assert.False(Logged("Error"));
     }
 
