@@ -47,6 +47,8 @@ public class DPDistortionEffect : MonoBehaviour
     private void OnDisable()
     {
         DPDistortionManager.Instance.Deregister(this);
+        // Drawn normally again while the effect is off.
+        Renderer.enabled = true;
     }
 }
 

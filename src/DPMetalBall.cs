@@ -124,6 +124,8 @@ public class DPMetalBallEffect : MonoBehaviour
     private void OnDisable()
     {
         DPMetalBallManager.Instance.Deregister(this);
+        // Drawn normally again while the effect is off.
+        Renderer.enabled = true;
     }
 }
 #endregion

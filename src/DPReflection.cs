@@ -163,6 +163,8 @@ public class DPReflectionSurfaceEffect : MonoBehaviour
     private void OnDisable()
     {
         DPReflectionManager.Instance.DeregisterReflectionSurface(this);
+        // Drawn normally again while the effect is off.
+        Renderer.enabled = true;
     }
 }
 
