@@ -42,9 +42,9 @@ public class ControllerTests : WorldTest
 
     static void Tap(KeyCode k) => UnityHost.Press(k);
 
-    // ---- T3 side view
+    // ---- side view
     [Fact]
-    public void T3_SideViewMovement_WalksRunsJumpsAndLands()
+    public void SideViewMovement_WalksRunsJumpsAndLands()
     {
         Box("level", -200, -16, 600, 16);
         var pc = Player(0, 0);
@@ -75,7 +75,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T3_JumpHeight_FollowsHowLongJumpIsHeld()
+    public void JumpHeight_FollowsHowLongJumpIsHeld()
     {
         Box("level", -200, -16, 600, 16);
         var pc = Player(0, 0);
@@ -95,7 +95,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T3_CoyoteTimeAndJumpTolerance_LateJumpsStillCount()
+    public void CoyoteTimeAndJumpTolerance_LateJumpsStillCount()
     {
         int Jumps(float x, float y, bool walk, int wait)
         {
@@ -119,7 +119,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T3_AirJumps_UpToMaxJumps()
+    public void AirJumps_UpToMaxJumps()
     {
         Box("level", -200, -16, 600, 16);
         var pc = Player(0, 0);
@@ -133,7 +133,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T3_WallSlideAndWallJump()
+    public void WallSlideAndWallJump()
     {
         Box("level", 8, -100, 32, 300);
         var pc = Player(0, 60);
@@ -155,7 +155,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T3_Slopes_ClimbsStepsUpToMaxHeight()
+    public void Slopes_ClimbsStepsUpToMaxHeight()
     {
         Box("level", -200, -16, 600, 16);
         Box("level", 20, -16, 200, 18);
@@ -168,7 +168,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T3_OneWayPlatform_JumpsThroughAndLandsOnIt()
+    public void OneWayPlatform_JumpsThroughAndLandsOnIt()
     {
         Box("level", -200, -16, 600, 16);
         Box("OneWayPlatform", -20, 14, 40, 4);
@@ -184,9 +184,9 @@ public class ControllerTests : WorldTest
         Assert.Equal(1, hits);
     }
 
-    // ---- T4 dash
+    // ---- dash
     [Fact]
-    public void T4_Dash_SpendsStaminaDashesThenCoolsDown()
+    public void Dash_SpendsStaminaDashesThenCoolsDown()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 0);
@@ -221,7 +221,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T4_DoubleTap_DashesTowardHeldKey_DashKeyAloneDashesBackward()
+    public void DoubleTap_DashesTowardHeldKey_DashKeyAloneDashesBackward()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 0);
@@ -246,7 +246,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T4_DashStamina_CheckedStrictlyDeductedByUsageSpentOnlyOnADash()
+    public void DashStamina_CheckedStrictlyDeductedByUsageSpentOnlyOnADash()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 0);
@@ -275,7 +275,7 @@ public class ControllerTests : WorldTest
         Assert.Equal((0, 1f), (starts, pc.staminaCurrent));
     }
 
-    // ---- T5 ledge grab: a wall from x 16 to 48 with its top at 32, the grab marker above its corner
+    // ---- ledge grab: a wall from x 16 to 48 with its top at 32, the grab marker above its corner
     PlatformController Ledge(out List<string> ev)
     {
         Box("level", -200, -16, 600, 16);
@@ -291,7 +291,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T5_LedgeGrab_GrabsAndClimbsOntoTheLedge()
+    public void LedgeGrab_GrabsAndClimbsOntoTheLedge()
     {
         var pc = Ledge(out var ev);
         Ticks(1);
@@ -308,7 +308,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T5_LedgeGrab_DownOrNoStaminaLetsGo()
+    public void LedgeGrab_DownOrNoStaminaLetsGo()
     {
         var pc = Ledge(out var ev);
         Ticks(3);
@@ -328,9 +328,9 @@ public class ControllerTests : WorldTest
         Assert.Equal(0, Pos(pc).y);
     }
 
-    // ---- T6 rope, controller half: six masses 10 apart hanging from (0, 100)
+    // ---- rope, controller half: six masses 10 apart hanging from (0, 100)
     [Fact]
-    public void T6_Rope_GrabsSwingsClimbsAndJumpsOffWithTheRopesSpeed()
+    public void Rope_GrabsSwingsClimbsAndJumpsOffWithTheRopesSpeed()
     {
         DFMass[] ms = null;
         PlatformController pc = null;
@@ -383,7 +383,7 @@ public class ControllerTests : WorldTest
         Assert.False(Logged("Exception"));
     }
 
-    // ---- T7 ladders: a stair from y 0 to 64 centred on x 0, a one-way platform on its top
+    // ---- ladders: a stair from y 0 to 64 centred on x 0, a one-way platform on its top
     PlatformController Ladder(float x, float y, List<string> ev)
     {
         Box("level", -200, -16, 600, 16);
@@ -397,7 +397,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T7_Ladder_UpEntersCentresClimbsAndLeavesAtTheTop()
+    public void Ladder_UpEntersCentresClimbsAndLeavesAtTheTop()
     {
         var ev = new List<string>();
         var pc = Ladder(5, 0, ev);
@@ -415,7 +415,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T7_Ladder_DownFromTheTopToTheBottom_JumpLeaves()
+    public void Ladder_DownFromTheTopToTheBottom_JumpLeaves()
     {
         var ev = new List<string>();
         var pc = Ladder(0, 64, ev);
@@ -437,9 +437,9 @@ public class ControllerTests : WorldTest
         Assert.True(Pos(pc).y > y + 5, y + " -> " + Pos(pc).y);
     }
 
-    // ---- T8 crouch
+    // ---- crouch
     [Fact]
-    public void T8_Crouch_ShrinksLowersSlowsAndRestoresExactly()
+    public void Crouch_ShrinksLowersSlowsAndRestoresExactly()
     {
         Box("level", -200, -16, 600, 16);
         var pc = Player(0, 0);
@@ -468,7 +468,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T8_Crouched_EventsOnlyOnAChange_UncrouchesInTheAir()
+    public void Crouched_EventsOnlyOnAChange_UncrouchesInTheAir()
     {
         Box("level", -200, -16, 600, 16);
         var pc = Player(0, 0);
@@ -487,9 +487,9 @@ public class ControllerTests : WorldTest
         Assert.False(pc.IsCrouched());
     }
 
-    // ---- T9 knockback
+    // ---- knockback
     [Fact]
-    public void T9_Knockback_PushesForItsTimeAndForceEndingADash()
+    public void Knockback_PushesForItsTimeAndForceEndingADash()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 0);
@@ -511,7 +511,7 @@ public class ControllerTests : WorldTest
         Assert.Equal(0, Pos(pc).y);
     }
 
-    // ---- T10 top-down
+    // ---- top-down
     static PlatformController TopDown()
     {
         var pc = Player(0, 0, false);
@@ -528,7 +528,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T10_TopDown_FreeEightDirectionMovesWithFacing()
+    public void TopDown_FreeEightDirectionMovesWithFacing()
     {
         var pc = TopDown();
         pc.is8Direction = true;
@@ -553,7 +553,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T10_Grid_MovesOneCellAtATimeBlockedByLevel()
+    public void Grid_MovesOneCellAtATimeBlockedByLevel()
     {
         var pc = TopDown();
         pc.isTopDownGrid = true;
@@ -580,7 +580,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T10_ZeldaFacing_KeepsTheFirstDirectionAndSlowsTheOtherAxis()
+    public void ZeldaFacing_KeepsTheFirstDirectionAndSlowsTheOtherAxis()
     {
         var pc = TopDown();
         pc.ZeldaStyleFacingDir = true;
@@ -597,7 +597,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T10_DiagonalMode_TurnsAxesIntoDiagonals()
+    public void DiagonalMode_TurnsAxesIntoDiagonals()
     {
         var pc = TopDown();
         pc.IsDiagonalMovement = true;
@@ -624,9 +624,9 @@ public class ControllerTests : WorldTest
         Assert.Equal(new Vector3(0, 12, 0), Pos(pc));
     }
 
-    // ---- T11 locks
+    // ---- locks
     [Fact]
-    public void T11_Locks_TravaStopsTheTickBloqueiaOnlyTheInput()
+    public void Locks_TravaStopsTheTickBloqueiaOnlyTheInput()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 200);
@@ -651,7 +651,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T11_LockCounts_ResetAndUnderflow_BlockKeepsACrouch()
+    public void LockCounts_ResetAndUnderflow_BlockKeepsACrouch()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 0);
@@ -685,7 +685,7 @@ public class ControllerTests : WorldTest
         Assert.False(pc.IsCrouched());
     }
 
-    // ---- T12 save and load, T15 controls set-up, T17 debug keys
+    // ---- save and load, controls set-up, debug keys
     static readonly string[,] Actions = { { "Up", "UpArrow", "W" }, { "Down", "DownArrow", "S" }, { "Left", "LeftArrow", "A" }, { "Right", "RightArrow", "D" },
         { "Jump", "Space", "Z" }, { "Dash", "X", "LeftControl" }, { "Run", "LeftShift", "C" }, { "Extra", "NoSuchKey", "Alpha1" } };
 
@@ -704,7 +704,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T12_SaveAndLoad_F10SavesF9RestoresEachController()
+    public void SaveAndLoad_F10SavesF9RestoresEachController()
     {
         Box("level", -400, -16, 1000, 16);
         Controls();
@@ -726,12 +726,12 @@ public class ControllerTests : WorldTest
         Tap(KeyCode.F9);
         Ticks(1);
         Assert.Equal(saved, (Pos(pc), pc.FACING_DIR, pc.lastPosition));
-        Assert.Equal((new Vector3(-100, 0, 0), 1), (Pos(p2), p2.FACING_DIR));
+        Assert.Equal((new Vector3(-100, 0, 0), PlatformController.FACING_EAST), (Pos(p2), p2.FACING_DIR));
         Assert.False(Logged("Exception"));
     }
 
     [Fact]
-    public void T15_ControlsSetUp_BindsEveryActionAxesAndMenuKeys()
+    public void ControlsSetUp_BindsEveryActionAxesAndMenuKeys()
     {
         Controls();
         for (int i = 0; i < Actions.GetLength(0); i++)
@@ -750,7 +750,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T15_ControlsSetUp_KeepsSavedBindingsAndRunsOnce()
+    public void ControlsSetUp_KeepsSavedBindingsAndRunsOnce()
     {
         PlayerPrefs.SetString("SETTINGS-CINPUT", "Jump=J|");
         Controls();
@@ -764,7 +764,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T17_DebugKeys_GuiShakeFadeFlashAndAdditiveScene()
+    public void DebugKeys_GuiShakeFadeFlashAndAdditiveScene()
     {
         Controls();
         var shake = new GameObject("Shake");
@@ -808,9 +808,9 @@ public class ControllerTests : WorldTest
         Assert.False(Logged("Exception"));
     }
 
-    // ---- T13 facing sprite, T14 jump metrics
+    // ---- facing sprite, jump metrics
     [Fact]
-    public void T13_FacingSprite_FlipsUnlessFacingEast()
+    public void FacingSprite_FlipsUnlessFacingEast()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 0);
@@ -833,7 +833,7 @@ public class ControllerTests : WorldTest
     }
 
     [Fact]
-    public void T14_JumpMetrics_OverlayShowsHeightAndDistance()
+    public void JumpMetrics_OverlayShowsHeightAndDistance()
     {
         Box("level", -400, -16, 1000, 16);
         var pc = Player(0, 0);

@@ -54,7 +54,7 @@ public class EffectsTests : WorldTest
     static Vector4[] V(params Color[] c) => c.Select(x => new Vector4(x.r, x.g, x.b, x.a)).ToArray();
 
     [Fact]
-    public void T25_PostProcessing_EffectsPushSettingsAndRecordPasses()
+    public void PostProcessing_EffectsPushSettingsAndRecordPasses()
     {
         var d2 = Fx<DPDistortionEffect>("D2", 2);
         var d1 = Fx<DPDistortionEffect>("D1", 1);
@@ -108,7 +108,7 @@ public class EffectsTests : WorldTest
     }
 
     [Fact]
-    public void T25_Blur_OffsetsTargetsAndPassesForBothModes()
+    public void Blur_OffsetsTargetsAndPassesForBothModes()
     {
         var blur = S<DPBlur>();
         blur.BlurIterations.value = 2;
@@ -135,7 +135,7 @@ public class EffectsTests : WorldTest
     }
 
     [Fact]
-    public void T25_PaletteSwap_PadsPalettesFallsBackAndSkipsIndexZero()
+    public void PaletteSwap_PadsPalettesFallsBackAndSkipsIndexZero()
     {
         var palette = Palette();
         Assert.Equal("BasePalette", palette.BasePalette.Name);

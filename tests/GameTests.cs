@@ -160,7 +160,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G1_Rounds_TitleFadesRoundOneSpawnsMoleCameraFollows()
+    public void Rounds_TitleFadesRoundOneSpawnsMoleCameraFollows()
     {
         Build();
         UnityHost.Run(1.3f);
@@ -183,7 +183,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G2_SpawnIntro_FadesInPlaysSpawnJumpWalkAndRunsRight()
+    public void SpawnIntro_FadesInPlaysSpawnJumpWalkAndRunsRight()
     {
         Build(rounds: false);
         var m = Mole(run: false);
@@ -211,7 +211,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G3_PhoneSteering_OscTwistTurnsLiftJumpsOnce()
+    public void PhoneSteering_OscTwistTurnsLiftJumpsOnce()
     {
         int port = FreePort();
         Build(port, rounds: false);
@@ -247,7 +247,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G4_Dig_ShakeDigsThroughOneWayToFreeSpotAndRunsOn()
+    public void Dig_ShakeDigsThroughOneWayToFreeSpotAndRunsOn()
     {
         Build(rounds: false, floor: "OneWayPlatform");
         var m = Mole();
@@ -335,7 +335,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G5_Repair_MoleFixesObjectBarrierFadesAndRunsAgain()
+    public void Repair_MoleFixesObjectBarrierFadesAndRunsAgain()
     {
         Build(rounds: false);
         var fix = Obj("ObjectToFix", null, 150, 0);
@@ -396,7 +396,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G6_Death_MoleDiesOnceBlinksAndNextRoundSpawns()
+    public void Death_MoleDiesOnceBlinksAndNextRoundSpawns()
     {
         Build();
         var kill = Obj("KillPlayer", null, 100, 0);
@@ -430,7 +430,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G7_EndGame_WinZoomFadeAndMainMenuLoadWithProgress()
+    public void EndGame_WinZoomFadeAndMainMenuLoadWithProgress()
     {
         Build();
         bool menu = false;
@@ -468,7 +468,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G8_CollapsingPlatform_CollapsesAfterWaitAndRespawns()
+    public void CollapsingPlatform_CollapsesAfterWaitAndRespawns()
     {
         Make<DPEngine>("DPEngine");
         var plat = Obj("Platform", null, 0, 0);
@@ -505,7 +505,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G9_CoilPlatform_StompFiresEventSquashesAndReturns()
+    public void CoilPlatform_StompFiresEventSquashesAndReturns()
     {
         var coil = Make<PlatformCoil>("Coil");
         int fired = 0;
@@ -521,7 +521,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G10_OscServer_EachSensorReachesItsEventOnMainThread()
+    public void OscServer_EachSensorReachesItsEventOnMainThread()
     {
         int port = FreePort();
         Build(port, rounds: false, depth: 0);
@@ -563,7 +563,7 @@ public class GameTests : WorldTest
     }
 
     [Fact]
-    public void G11_PhoneInput_GyroDrivesBodyRotationStateResetAndShake()
+    public void PhoneInput_GyroDrivesBodyRotationStateResetAndShake()
     {
         Make<DPPhoneInputManager>("DPPhoneInputManager");
         var body = Make<Rigidbody>("Body");

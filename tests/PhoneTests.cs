@@ -58,7 +58,7 @@ public class PhoneTests : WorldTest
     static string Address(byte[] p) { return Encoding.ASCII.GetString(p, 0, Array.IndexOf(p, (byte)0)); }
 
     [Fact]
-    public void P1_SenderApp_ShowsReadingsAndSendsToggledSensorsOverOsc()
+    public void SenderApp_ShowsReadingsAndSendsToggledSensorsOverOsc()
     {
         UnityHost.SetSensor("Gyroscope", 1, 2, 3);
         UnityHost.SetSensor("LightSensor", 5);
@@ -95,7 +95,7 @@ public class PhoneTests : WorldTest
     }
 
     [Fact]
-    public void P1_SenderRules_BadPortRefused_SettingsSurviveRestart_SensorsOffOnDestroy()
+    public void SenderRules_BadPortRefused_SettingsSurviveRestart_SensorsOffOnDestroy()
     {
         UnityHost.SetSensor("Gyroscope", 0, 0, 0);
         var app = App(out _);
@@ -126,7 +126,7 @@ public class PhoneTests : WorldTest
     }
 
     [Fact]
-    public void P2_SensorReadout_EnablesPresentSensorsListsThemAndDisablesOnDisable()
+    public void SensorReadout_EnablesPresentSensorsListsThemAndDisablesOnDisable()
     {
         UnityHost.SetSensor("Gyroscope", 1, 2, 3);
         UnityHost.SetSensor("StepCounter", 42);

@@ -79,7 +79,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T18_Screens_StartScreenThenSwitchWithTransitionsRestoringSelection()
+    public void Screens_StartScreenThenSwitchWithTransitionsRestoringSelection()
     {
         var slow = ScriptableObject.CreateInstance<DPScreenTranstion>();
         slow.TranstionClass = typeof(SlowShow);
@@ -111,7 +111,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T18_ScreenRules_UnknownNameLogged_QueuedScreensOpenOneAfterTheOther()
+    public void ScreenRules_UnknownNameLogged_QueuedScreensOpenOneAfterTheOther()
     {
         var m = Menu();
         Frames(25);
@@ -133,7 +133,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T19_Dialog_ShowsButtonsWithCallbacks_BlocksThenClosesAndRestoresFocus()
+    public void Dialog_ShowsButtonsWithCallbacks_BlocksThenClosesAndRestoresFocus()
     {
         var m = Menu();
         Frames(25);
@@ -162,7 +162,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T19_DialogRules_UnknownAndNullRefused_OkOnlyByDefault_SecondWaits_FocusFallsBack()
+    public void DialogRules_UnknownAndNullRefused_OkOnlyByDefault_SecondWaits_FocusFallsBack()
     {
         var m = Menu();
         Frames(25);
@@ -200,7 +200,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T20_Tooltips_ShowBesideControlAndHideOnExitDeselectAndScreenClose()
+    public void Tooltips_ShowBesideControlAndHideOnExitDeselectAndScreenClose()
     {
         var m = Menu();
         Frames(25);
@@ -240,7 +240,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T16_KeyRebinding_ShowsKeysWaitsForNextKeyBindsAndSaves()
+    public void KeyRebinding_ShowsKeysWaitsForNextKeyBindsAndSaves()
     {
         cInput.SetKey("Up", Keys.UpArrow, Keys.W);
         var screen = UI("Controls").AddComponent<DPScreenBase>();
@@ -285,7 +285,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T21_LoadingScreen_ProgressFollowsLoadThenFadesOutAndActivates()
+    public void LoadingScreen_ProgressFollowsLoadThenFadesOutAndActivates()
     {
         var lm = Loading(out var text, out var bar, out var loading, out var press);
         Assert.True(loading.alpha == 0 && press.alpha == 0);
@@ -310,7 +310,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T21_ManualLoad_ShowsPressKeyAndWaitsForAnyKey()
+    public void ManualLoad_ShowsPressKeyAndWaitsForAnyKey()
     {
         Loading(out _, out _, out var loading, out var press);
         DPLoadScreen.Instance.LoadLevel("Next", true);
@@ -325,7 +325,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T22_AdditiveScenes_LoadUnloadAndReloadWithEventsProgressAndCallbacks()
+    public void AdditiveScenes_LoadUnloadAndReloadWithEventsProgressAndCallbacks()
     {
         UnityHost.RegisterScene("Extra", () => new GameObject("ExtraRoot"));
         var keep = new GameObject("Keep");
@@ -355,7 +355,7 @@ public class ScreensTests : WorldTest
     }
 
     [Fact]
-    public void T24_TransitionManager_FadeOutFadeInAndFlashDriveTheEffect()
+    public void TransitionManager_FadeOutFadeInAndFlashDriveTheEffect()
     {
         var tm = DPTransitionManager.Instance;
         bool done = false;

@@ -52,7 +52,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T1_EntityRegistry_CollidesAndMoves()
+    public void EntityRegistry_CollidesAndMoves()
     {
         var a = Ent("A", 0, 0, "solid");
         var b = Ent("B", 20, 0, "solid");
@@ -99,7 +99,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T1_Engine_TypeListsAndNamesFollowAddChangeAndRemoval()
+    public void Engine_TypeListsAndNamesFollowAddChangeAndRemoval()
     {
         var e1 = Ent("E1", 0, 0, "t");
         var e2 = Ent("E2", 20, 0, "t");
@@ -137,7 +137,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T1_Collide_EdgesOriginsExclusionsAndLimits()
+    public void Collide_EdgesOriginsExclusionsAndLimits()
     {
         var a = Ent("A", 0, 0, "solid");
         var p = Ent("P", 50, 50, null);
@@ -163,7 +163,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T1_MoveBy_SweepStopsAtSolidsAndEventsDecide()
+    public void MoveBy_SweepStopsAtSolidsAndEventsDecide()
     {
         Ent("Wall", 20, 0, "solid", 1, 10);
         var p = Ent("P", 0, 0, null);
@@ -192,7 +192,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T1_CollideNormal_FlagsPickTheTouchedFace()
+    public void CollideNormal_FlagsPickTheTouchedFace()
     {
         var a = Ent("A", 0, 0, "solid");
         var p = Ent("P", 50, 50, null);
@@ -209,7 +209,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T2_ImageMask_CollidesOnlyOnOpaquePixels()
+    public void ImageMask_CollidesOnlyOnOpaquePixels()
     {
         var m = Masked("M", 0, 0, Tex(4, (3, 3, 255)), "masked");
         var b = Ent("B", 20, 20, "box", 1, 1);
@@ -222,7 +222,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T2_PixelMask_ThresholdsAgainstBoxPointCircleAndMask()
+    public void PixelMask_ThresholdsAgainstBoxPointCircleAndMask()
     {
         var m = Masked("M", 0, 0, Tex(8, (0, 0, 255), (5, 5, 1)), "masked");
         var pm = (PixelMask)m.mask;
@@ -252,7 +252,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T6_Rope_WakesNearPlayerSwingsPinned()
+    public void Rope_WakesNearPlayerSwingsPinned()
     {
         var player = Ent("Player", 150, 0, "player");
         var rope = Rope(4);
@@ -274,7 +274,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T6_Rope_WakesOnlyWithin200UnitsOfAPlayer()
+    public void Rope_WakesOnlyWithin200UnitsOfAPlayer()
     {
         var p1 = Ent("Player", 250, 0, null);
         var p2 = Ent("Player2", 1000, 0, null);
@@ -294,7 +294,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T6_Simulation_ResetsOnlyOffToOnAndMassClampsEachAxis()
+    public void Simulation_ResetsOnlyOffToOnAndMassClampsEachAxis()
     {
         var rope = Rope(4);                           // no player: only the calls below switch it
         Frames(1);
@@ -320,7 +320,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T23_CameraShake_ByIndexNameAndVelocity()
+    public void CameraShake_ByIndexNameAndVelocity()
     {
         var root = new GameObject("Shaker");
         var small = Make<CinemachineImpulseSource>("Small", root.transform);
@@ -346,7 +346,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T26_Parallax_SpawnsTilesAndWrapsWithParent()
+    public void Parallax_SpawnsTilesAndWrapsWithParent()
     {
         var cam = new GameObject("Cam");
         var layer = Make<DPParallaxElement>("Layer", cam.transform);
@@ -372,7 +372,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T27_FogOfWar_FansAroundAndCutsAtBoxes()
+    public void FogOfWar_FansAroundAndCutsAtBoxes()
     {
         var wall = new GameObject("Wall") { layer = 8 };
         wall.transform.position = new Vector3(5, 0, 0);
@@ -410,7 +410,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T28_ActivateObjectWhenVisible_FollowsVisibility()
+    public void ActivateObjectWhenVisible_FollowsVisibility()
     {
         var cam = Make<Camera>("Cam");
         cam.orthographic = true;
@@ -428,7 +428,7 @@ public class ToolkitTests : WorldTest
     }
 
     [Fact]
-    public void T29_MultiKeyDictionary_AddsInnerMapsOnRead()
+    public void MultiKeyDictionary_AddsInnerMapsOnRead()
     {
         var d = new MultiKeyDictionary<string, int, string>();
         Assert.False(d.ContainsKey("a", 1));
