@@ -135,8 +135,7 @@ static class Program
 
     static void Click(string name)
     {
-        GameObject go = Find(name);
-        Selectable s = go.GetComponent<Selectable>();
+        Selectable s = Find(name).GetComponent<Selectable>();
         if (s == null || !s.IsActive() || !s.IsInteractable())
         {
             Console.WriteLine("[input] " + name + " is not clickable now");

@@ -467,7 +467,7 @@ public class BriverenOSCTest : MonoBehaviour
             // The wait between sends is 1 / refreshRate seconds, so 30 gives about 0.033 s. A rate
             // below 1 waits as 1 would: 1f / 0 is positive infinity and the coroutine would never
             // resume.
-            yield return new WaitForSeconds((float) 1f / Mathf.Max(1, refreshRate));
+            yield return new WaitForSeconds(1f / Mathf.Max(1, refreshRate));
         }
     }
 }

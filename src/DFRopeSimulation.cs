@@ -103,10 +103,9 @@ public class DFRopeSimulation : DPSimulation
                 Vector3 force = Vector3.Dot(mass2.Velocity - mass1.Velocity, direction) * direction +
                            direction * ((SpringLength) / (distanceMagnitude)) * Time.fixedDeltaTime;
 
-                float FINAL = (1 / (mass1.mass + mass2.mass));
+                float inverseMassSum = (1 / (mass1.mass + mass2.mass));
 
-                Vector3 MassFORCE = force * FINAL;
-                mass2.AddForce(MassFORCE);
+                mass2.AddForce(force * inverseMassSum);
             }
 
     }

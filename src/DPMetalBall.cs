@@ -66,15 +66,15 @@ public class DPMetalBallRenderer : PostProcessEffectRenderer<DPMetaBall>
     public override void Render(PostProcessRenderContext context)
     {
         var sheet = context.propertySheets.Get(this._metalballShader);
-        sheet.properties.SetFloat("_Cutoff", (float)this.settings.Cutoff);
-        sheet.properties.SetFloat("_Transparency", (float)this.settings.Transparency);
-        sheet.properties.SetFloat("_MinOpacity", (float)this.settings.MinOpacity);
-        sheet.properties.SetColor("_HightlightColor", (Color)this.settings.HightlightColor);
-        sheet.properties.SetVector("_HighlightPosition", (Vector4)this.settings.HighlightPosition);
-        sheet.properties.SetFloat("_HighlightStrength", (float)this.settings.HighlightStrength);
-        sheet.properties.SetFloat("_HightlightFactor", (float)this.settings.HightlightFactor);
-        sheet.properties.SetFloat("_HighlightSize", (float)this.settings.HighlightSize);
-        sheet.properties.SetFloat("_DistortionStrength", (float)this.settings.DistortionStrength);
+        sheet.properties.SetFloat("_Cutoff", this.settings.Cutoff);
+        sheet.properties.SetFloat("_Transparency", this.settings.Transparency);
+        sheet.properties.SetFloat("_MinOpacity", this.settings.MinOpacity);
+        sheet.properties.SetColor("_HightlightColor", this.settings.HightlightColor);
+        sheet.properties.SetVector("_HighlightPosition", this.settings.HighlightPosition);
+        sheet.properties.SetFloat("_HighlightStrength", this.settings.HighlightStrength);
+        sheet.properties.SetFloat("_HightlightFactor", this.settings.HightlightFactor);
+        sheet.properties.SetFloat("_HighlightSize", this.settings.HighlightSize);
+        sheet.properties.SetFloat("_DistortionStrength", this.settings.DistortionStrength);
         
         // In debug view no buffer is set up, so the shapes below are drawn into whatever target is
         // already bound.

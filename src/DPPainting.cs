@@ -35,11 +35,11 @@ public class DPPaintingRenderer : PostProcessEffectRenderer<DPPainting>
         var sheet = context.propertySheets.Get(this._paintShader);
         // The shader receives the mask switch as a float, 1 or 0.
         sheet.properties.SetFloat("_UseMask", settings.UseMask ? 1 : 0);
-        sheet.properties.SetInt("_Radius", (int)this.settings.Radius);
-        sheet.properties.SetInt("_RadiusScale", (int)this.settings.RadiusScale);
+        sheet.properties.SetInt("_Radius", this.settings.Radius);
+        sheet.properties.SetInt("_RadiusScale", this.settings.RadiusScale);
         // This is the screen height the radius values are set against, kept apart from the
         // camera's real height.
-        sheet.properties.SetInt("_ReferenceScreenHeight", (int)this.settings.ReferenceScreenHeight);
+        sheet.properties.SetInt("_ReferenceScreenHeight", this.settings.ReferenceScreenHeight);
 
         RuntimeUtilities.BlitFullscreenTriangle(context.command, context.source, context.destination, sheet, 0);
     }

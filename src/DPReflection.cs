@@ -46,7 +46,7 @@ public class DPReflectionRenderer : PostProcessEffectRenderer<DPReflection>
         var sheet = context.propertySheets.Get(this._reflectionShader);
         // The 2D offset is widened to a Vector4 with z and w set to 0.
         sheet.properties.SetVector("_ReflectionOffset", (Vector4)this.settings.ReflectionOffset);
-        sheet.properties.SetFloat("_ReflectionScale", (float)this.settings.ReflectionScale);
+        sheet.properties.SetFloat("_ReflectionScale", this.settings.ReflectionScale);
 
 
         if (!settings.DebugView)

@@ -673,8 +673,7 @@ public partial class DPScreenManager : MonoBehaviour
 	{
 		// Iterates backwards because HideTooltip removes entries from this list while looping.
 		for (int i = activeTooltips.Count - 1; i >= 0; i--) {
-			GameObject go = activeTooltips [i];
-			HideTooltip (go);
+			HideTooltip (activeTooltips [i]);
 		}
 	}
 

@@ -160,8 +160,8 @@ public class PixelMask:Hitbox
         if (p_x >= 0 && p_y >= 0 && p_x < MaskWidth && p_y < MaskHeight)
         {
             
-            int color = p_y * MaskWidth + p_x;
-            if ((int)pixelData[color].a - firstAlphaThreshold > 0)
+            int index = p_y * MaskWidth + p_x;
+            if ((int)pixelData[index].a - firstAlphaThreshold > 0)
             {
                 return true;
             }
@@ -181,7 +181,7 @@ public class PixelMask:Hitbox
         _rect.y = c.parent.y + c._y;
         _rect.width = c._width;
         _rect.height = c._height;
-        return HitTestCircle(_point, threshold, _rect, (int)c.radius);
+        return HitTestCircle(_point, threshold, _rect, c.radius);
     }
 
 

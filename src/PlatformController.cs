@@ -596,7 +596,7 @@ public class PlatformController : MonoBehaviour
             FACING_DIR = finaldir;
 
         // Blocks the step when level collision is found one full cell away in the input direction.
-        if (((DPEntity)parent.Collide("level", parent.x + inputGrid.x * GridSizeX, parent.y + inputGrid.y * GridSizeY)).IsNull() == false)
+        if (parent.Collide("level", parent.x + inputGrid.x * GridSizeX, parent.y + inputGrid.y * GridSizeY).IsNull() == false)
 		{
 			return;
 		}
@@ -992,7 +992,7 @@ public class PlatformController : MonoBehaviour
             if (newYMove <= 0) //check one way platform
             {
                 _array.Clear();
-                var group = _array as List<DPEntity>;
+                var group = _array;
                 parent.CollideTypesInto(collisionTypesOneWayPlatform, parent.x, parent.y - 1, group);
                 foreach (var e in group)
                 {

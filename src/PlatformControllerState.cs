@@ -19,6 +19,6 @@ public class PlatformControllerState
     public override string ToString()
     {
         // Formats all three fields on one line for debug logs.
-        return string.Format("[ currentPosition: {0}, FACING_DIR: {1}, lastPosition:{2} ]", (object) this.currentPosition, (object) this.FACING_DIR, (object) this.lastPosition);
+        return string.Format("[ currentPosition: {0}, FACING_DIR: {1}, lastPosition:{2} ]", this.currentPosition, this.FACING_DIR, this.lastPosition);
     }
 }

@@ -62,7 +62,7 @@ public class PlayerMetricsCalc : MonoBehaviour
     this.pc = this.GetComponent<PlatformController>();
     // A new jump resets the baseline so the peak and distance are measured from the take-off
     // point.
-    this.pc.OnJumpAction += (PlatformController.OnPlayerAction) (() =>
+    this.pc.OnJumpAction += () =>
     {
       this.jumpTimer = Time.time;
       this.startH = this.transform.position.y;
@@ -71,8 +71,8 @@ public class PlayerMetricsCalc : MonoBehaviour
       this.maxH = this.transform.position.y;
       this.inverteuVel = false;
       this.pulou = true;
-    });
-    this.pc.OnHitGround += (PlatformController.OnPlayerAction) (() =>
+    };
+    this.pc.OnHitGround += () =>
     {
       // Landings that were not preceded by a tracked jump leave the last result unchanged.
       if (!this.pulou)
@@ -80,7 +80,7 @@ public class PlayerMetricsCalc : MonoBehaviour
       this.pulou = false;
       // Example: take-off at y 10 and peak at y 58 gives H 48; x from 100 to 160 gives D 60.
       PlayerMetricsCalc.status = "\nH:" + (this.maxH - this.startH).ToString() + "\nD:" + (this.transform.position.x - this.startX).ToString();
-    });
+    };
     this.lastPos = this.transform.position;
   }
 
@@ -97,12 +97,11 @@ public class PlayerMetricsCalc : MonoBehaviour
   private void FixedUpdate()
   {
     Debug.DrawLine(this.transform.position + Vector3.up * 5f, this.lastPos + Vector3.up * 5f, Color.red, 1f);
-    Vector3 vector3 = this.transform.position - this.lastPos;
     this.lastPos = this.transform.position;
     this.currentH = this.transform.position.y;
     // Only tracks the highest y since the jump started; sampling in FixedUpdate can miss a peak
     // between physics steps.
-    if ((double) this.currentH <= (double) this.maxH)
+    if (this.currentH <= this.maxH)
       return;
     this.maxH = this.currentH;
   }

@@ -134,12 +134,12 @@ public class PlayerStateLocomotion : PlayerState
         // stops it.
         this.player.PlatformController.ExternalInputHorizontal = 1;
 
-        SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputGyroscope += Instance_OnPhoneInputGyroscope;
+        DPPhoneInputManager.Instance.OnPhoneInputGyroscope += Instance_OnPhoneInputGyroscope;
 
-        SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputLinearAccelerationSensor += Instance_OnPhoneInputLinearAccelerationSensor;
+        DPPhoneInputManager.Instance.OnPhoneInputLinearAccelerationSensor += Instance_OnPhoneInputLinearAccelerationSensor;
 
         //mexer no celular para cavar (movimento de tesoura)
-        SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputAccelerometer +=  DetectShake;
+        DPPhoneInputManager.Instance.OnPhoneInputAccelerometer +=  DetectShake;
 
 
     }
@@ -230,9 +230,9 @@ public class PlayerStateLocomotion : PlayerState
     {
         // Must mirror the subscriptions in movementLogic, or a later state would still get sensor
         // callbacks.
-        SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputGyroscope -= Instance_OnPhoneInputGyroscope;
-        SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputLinearAccelerationSensor -= Instance_OnPhoneInputLinearAccelerationSensor;
-        SingletonMonoBehaviour<DPPhoneInputManager>.Instance.OnPhoneInputAccelerometer -= DetectShake;
+        DPPhoneInputManager.Instance.OnPhoneInputGyroscope -= Instance_OnPhoneInputGyroscope;
+        DPPhoneInputManager.Instance.OnPhoneInputLinearAccelerationSensor -= Instance_OnPhoneInputLinearAccelerationSensor;
+        DPPhoneInputManager.Instance.OnPhoneInputAccelerometer -= DetectShake;
         this.player.PlatformController.OnJumpAction -= PlatformController_OnAirJumpAction;
         this.player.PlatformController.OnHitGround -= PlatformController_OnHitGround;
     }

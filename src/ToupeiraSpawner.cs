@@ -78,7 +78,7 @@ public class ToupeiraSpawner : MonoBehaviour
 
         Debug.Log("Spawn player");
 
-        var go = Instantiate(ToupeiraSpawn) as GameObject;
+        var go = Instantiate(ToupeiraSpawn);
         go.transform.position = spawnPoint.position;
         go.SetActive(true);
 
@@ -127,10 +127,9 @@ public class ToupeiraSpawner : MonoBehaviour
         
 
         var seq = DOTween.Sequence();
-        var tw1 = StartGameTextCG.DOFade(1, 2);
-        seq.Append(tw1);
+        seq.Append(StartGameTextCG.DOFade(1, 2));
 
-        var delay = seq.AppendInterval(2);
+        seq.AppendInterval(2);
 
         seq.OnComplete(() =>
         {

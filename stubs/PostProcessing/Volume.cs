@@ -54,7 +54,7 @@ namespace UnityEngine.Rendering.PostProcessing
             if (cam == null || p == null || weight <= 0f)
                 return;
             var sheets = PostProcessManager.instance.sheets;
-            foreach (var s in p.settings.Where(x => x != null && x.active && AttrOf(x) != null).OrderBy(x => (int)AttrOf(x).eventType).ToList())
+            foreach (var s in p.settings.Where(x => x != null && x.active && AttrOf(x) != null).OrderBy(x => AttrOf(x).eventType).ToList())
             {
                 var ctx = new PostProcessRenderContext
                 {

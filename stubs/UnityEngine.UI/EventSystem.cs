@@ -69,8 +69,7 @@ namespace UnityEngine.EventSystems
                 return;
             }
             selecting = true;
-            GameObject old = this.selected;
-            Send<IDeselectHandler>(old, h => h.OnDeselect(pointer));
+            Send<IDeselectHandler>(this.selected, h => h.OnDeselect(pointer));
             this.selected = selected;
             Send<ISelectHandler>(selected, h => h.OnSelect(pointer));
             selecting = false;
