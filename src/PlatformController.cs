@@ -187,7 +187,7 @@ public class PlatformController : MonoBehaviour
     [HideInInspector]
     public bool CanChangeDirInDash = true;
 
-	public int FACING_DIR = 1;
+	public int FACING_DIR = FACING_EAST;
 	public const int FACING_NORTH = 0;
 	public const int FACING_EAST = 1;
 	public const int FACING_SOUTH = 2;
@@ -537,7 +537,7 @@ public class PlatformController : MonoBehaviour
 		}
 
 
-        int finaldir = 1;
+        int finaldir = FACING_EAST;
 
         if (ZeldaStyleFacingDir)
         {
@@ -1686,7 +1686,7 @@ public class PlatformController : MonoBehaviour
 
 		Vector3 p = transform.position;
 		p.y = grabbedEntity.transform.position.y + parent.originY;
-		p.x += FACING_DIR == 1 ? 1 : -1;
+		p.x += FACING_DIR == FACING_EAST ? 1 : -1;
 		transform.position = p;
 
 		onGrab = false;
@@ -1971,7 +1971,7 @@ public class PlatformController : MonoBehaviour
                     DPEntity grabEnt = null;
 
 
-                    if (FACING_DIR == 1)
+                    if (FACING_DIR == FACING_EAST)
                     {
                         grabEnt = grabDetectorR.CollideTypes(ColGrab, grabDetectorR.x, grabDetectorR.y);
                     }
@@ -1982,7 +1982,7 @@ public class PlatformController : MonoBehaviour
 
                     // A ledge grab needs the player to face the ledge and not push away from it.
                     // Facing east with mx = -1 does not grab.
-                    if (FACING_DIR == 1 && mx >= 0)
+                    if (FACING_DIR == FACING_EAST && mx >= 0)
                     {
                         if (!grabEnt.IsNull())
                         {
@@ -2011,7 +2011,7 @@ public class PlatformController : MonoBehaviour
                                 OnGrab(FACING_DIR);
                         }
                     }
-                    else if (FACING_DIR == -1 && mx <= 0)
+                    else if (FACING_DIR == FACING_WEST && mx <= 0)
                     {
                         if (!grabEnt.IsNull())
                         {

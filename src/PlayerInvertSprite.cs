@@ -16,7 +16,7 @@ public class PlayerInvertSprite : MonoBehaviour
     if (this.pc == null)
       return;
     // Only FACING_DIR 1 faces unflipped; any other value, including 0, flips the sprite.
-    if (this.pc.FACING_DIR == 1)
+    if (this.pc.FACING_DIR == PlatformController.FACING_EAST)
       this.sp.flipX = false;
     else
       this.sp.flipX = true;

@@ -87,7 +87,7 @@ public class PlayerStateCavar : PlayerState
 
             // Forces facing right so the refusal animation always plays unflipped, then restores
             // the saved direction.
-            player.PlatformController.FACING_DIR = 1;
+            player.PlatformController.FACING_DIR = PlatformController.FACING_EAST;
 
             player.Animator.Play("NaoCava");
 
