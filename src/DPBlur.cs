@@ -74,9 +74,9 @@ public class DPBlurRenderer : PostProcessEffectRenderer<DPBlur>
         // With BlurSize 3 and Downsample 1 the offsets are (1.5, -1.5).
         sheet.properties.SetVector("_Parameter", new Vector4(blurSize * invLength, -blurSize * invLength, 0.0f, 0.0f));
 
-        var rtMask = Shader.PropertyToID("_BlurPostProcessEffect");
-        cmd.GetTemporaryRT(rtMask, width, height, 0, FilterMode.Bilinear);
-        cmd.BlitFullscreenTriangle(context.source, rtMask, sheet, (int)Pass.Downsample);
+        var currentRT = Shader.PropertyToID("_BlurPostProcessEffect");
+        cmd.GetTemporaryRT(currentRT, width, height, 0, FilterMode.Bilinear);
+        cmd.BlitFullscreenTriangle(context.source, currentRT, sheet, (int)Pass.Downsample);
 
 
         var sgx = settings.Mode.value == Mode.SgxGaussian;
@@ -102,26 +102,26 @@ public class DPBlurRenderer : PostProcessEffectRenderer<DPBlur>
             // Vertical blur
             var rt2 = Shader.PropertyToID("_BlurPostProcessEffect" + (buffer++));
             // Each blur pass writes to a new temporary target and frees the one it read, so source
-            // and destination never coincide and rtMask always holds the latest result.
+            // and destination never coincide and currentRT always holds the latest result.
             cmd.GetTemporaryRT(rt2, width, height, 0, FilterMode.Bilinear);
-            cmd.BlitFullscreenTriangle(rtMask, rt2, sheet, blurPass);
-            cmd.ReleaseTemporaryRT(rtMask);
-            rtMask = rt2;
+            cmd.BlitFullscreenTriangle(currentRT, rt2, sheet, blurPass);
+            cmd.ReleaseTemporaryRT(currentRT);
+            currentRT = rt2;
 
 
             // Horizontal blur
             rt2 = Shader.PropertyToID("_BlurPostProcessEffect" + (buffer++));
             cmd.GetTemporaryRT(rt2, width, height, 0, FilterMode.Bilinear);
-            cmd.BlitFullscreenTriangle(rtMask, rt2, sheet, finalBlurPass);
-            cmd.ReleaseTemporaryRT(rtMask);
-            rtMask = rt2;
+            cmd.BlitFullscreenTriangle(currentRT, rt2, sheet, finalBlurPass);
+            cmd.ReleaseTemporaryRT(currentRT);
+            currentRT = rt2;
 
         }
 
-        // rtMask is still allocated here and is freed only after this final copy.
-        cmd.Blit(rtMask, context.destination);
+        // currentRT is still allocated here and is freed only after this final copy.
+        cmd.Blit(currentRT, context.destination);
 
-        cmd.ReleaseTemporaryRT(rtMask);
+        cmd.ReleaseTemporaryRT(currentRT);
 
 
 

@@ -55,15 +55,15 @@ public class DPControlsActionTemplate : MonoBehaviour {
             
             // Prints "Waiting key..." to show the user to change it
             cInput.OnKeyChanged += HandleOnKeyChangedPrimary;
-            TextMeshProUGUI textCo = btnPrimary.GetComponentInChildren<TextMeshProUGUI>();
-            if (textCo != null) {
-                textCo.text = waitingKey;
+            TextMeshProUGUI tmpText = btnPrimary.GetComponentInChildren<TextMeshProUGUI>();
+            if (tmpText != null) {
+                tmpText.text = waitingKey;
             }
             
             // Prints "Waiting key..." to show the user to change it
-            Text text = btnPrimary.GetComponentInChildren<Text>();
-            if (text != null) {
-                text.text = waitingKey;
+            Text legacyText = btnPrimary.GetComponentInChildren<Text>();
+            if (legacyText != null) {
+                legacyText.text = waitingKey;
             }
 
             // Both the TextMeshPro and legacy Text children are updated, so the button works with
@@ -77,14 +77,14 @@ public class DPControlsActionTemplate : MonoBehaviour {
 
             // Prints "Waiting key..." to show the user to change it
             cInput.OnKeyChanged += HandleOnKeyChangedSecondary;
-            TextMeshProUGUI textCo = btnSecondary.GetComponentInChildren<TextMeshProUGUI>();
-            if (textCo != null) {
-                textCo.text = waitingKey;
+            TextMeshProUGUI tmpText = btnSecondary.GetComponentInChildren<TextMeshProUGUI>();
+            if (tmpText != null) {
+                tmpText.text = waitingKey;
             }
 
-            Text text = btnSecondary.GetComponentInChildren<Text>();
-            if (text != null) {
-                text.text = waitingKey;
+            Text legacyText = btnSecondary.GetComponentInChildren<Text>();
+            if (legacyText != null) {
+                legacyText.text = waitingKey;
             }
 
             StartCoroutine(ChangeControlCo(false));
@@ -155,15 +155,15 @@ public class DPControlsActionTemplate : MonoBehaviour {
         }
 
         // For TextMeshPro
-        TextMeshProUGUI text1 = button.GetComponentInChildren<TextMeshProUGUI>();
-        if (text1 != null) {
-            text1.text = key;
+        TextMeshProUGUI tmpText = button.GetComponentInChildren<TextMeshProUGUI>();
+        if (tmpText != null) {
+            tmpText.text = key;
         }
         
         // For normal unity text
-        Text text2 = button.GetComponentInChildren<Text>();
-        if (text2 != null) {
-            text2.text = key;
+        Text legacyText = button.GetComponentInChildren<Text>();
+        if (legacyText != null) {
+            legacyText.text = key;
         }
     }
 

@@ -26,7 +26,7 @@ public class DPLoadScreenAdditive : MonoBehaviour
 
     public void LoadLevel(string name, System.Action callbackOnEnd = null)
     {
-        StartCoroutine(doLoadLevelAddictive(name, callbackOnEnd));
+        StartCoroutine(doLoadLevelAdditive(name, callbackOnEnd));
     }
     public void UnloadLevel(string name, System.Action callbackOnEnd)
     {
@@ -56,16 +56,16 @@ public class DPLoadScreenAdditive : MonoBehaviour
 
     public int Progress = 0;
 
-    public event System.Action OnStartLoadEventAddictive;
-    public event System.Action OnEndLoadEventAddictive;
+    public event System.Action OnStartLoadEventAdditive;
+    public event System.Action OnEndLoadEventAdditive;
 
-    private IEnumerator doLoadLevelAddictive(string name, System.Action callbackOnEnd )
+    private IEnumerator doLoadLevelAdditive(string name, System.Action callbackOnEnd )
     {
         Progress = 0;
 
-        if (OnStartLoadEventAddictive != null)
+        if (OnStartLoadEventAdditive != null)
         {
-            OnStartLoadEventAddictive();
+            OnStartLoadEventAdditive();
         }
 
         // Gives start-event listeners one frame before loading begins.
@@ -80,14 +80,14 @@ public class DPLoadScreenAdditive : MonoBehaviour
             yield return null;
         }
 
-        if (OnEndLoadEventAddictive != null)
+        if (OnEndLoadEventAdditive != null)
         {
-            OnEndLoadEventAddictive();
+            OnEndLoadEventAdditive();
         }
         // Both events are cleared after every load, so listeners must subscribe again before each
         // LoadLevel call. Unload never raises them.
-        OnStartLoadEventAddictive = null;
-        OnEndLoadEventAddictive = null;
+        OnStartLoadEventAdditive = null;
+        OnEndLoadEventAdditive = null;
         yield return null;
         if (callbackOnEnd != null)
         {

@@ -29,7 +29,7 @@ public class DPOscServer2 : SingletonMonoBehaviour<DPOscServer2>
 
         // Three-axis sensors read arguments 0 to 2. The single-value sensors below read only
         // argument 0, and any extra arguments are ignored.
-        server.SetAddressHandler(string.Format("/{0}_Accelerometer", input_prefix), OnReceivedJoystickAccelerometer);
+        server.SetAddressHandler(string.Format("/{0}_Accelerometer", input_prefix), OnReceivedAccelerometer);
 
         server.SetAddressHandler(string.Format("/{0}_GravitySensor", input_prefix), OnReceivedGravitySensor);
         server.SetAddressHandler(string.Format("/{0}_AttitudeSensor", input_prefix), OnReceivedAttitudeSensor);
@@ -44,7 +44,7 @@ public class DPOscServer2 : SingletonMonoBehaviour<DPOscServer2>
 
     }
 
-    void OnReceivedJoystickAccelerometer(OscMessage msg)
+    void OnReceivedAccelerometer(OscMessage msg)
     {
         TaskContainer.GetInstance().ScheduleTask(new Task(() =>
         {

@@ -7,7 +7,7 @@ using UnityEngine;
 public class EndGame : MonoBehaviour
 {
     private DPEntity dpe;
-    private bool consertou = false;
+    private bool terminou = false;
     // Start is called before the first frame update
     void Start()
     {
@@ -17,7 +17,7 @@ public class EndGame : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if(consertou)
+        if(terminou)
         {
             return;
         }
@@ -26,7 +26,7 @@ public class EndGame : MonoBehaviour
         {
             // The latch is set before the PlayerStateMachine check, so a colliding object without
             // one also stops all further checks.
-            consertou = true;
+            terminou = true;
             var psm = obj.GetComponent<PlayerStateMachine>();
             if (psm != null) 
             {

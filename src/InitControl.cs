@@ -48,10 +48,10 @@ public class InitControl : MonoBehaviour {
             if (cInput.IsKeyDefined(action.ActionName)) {
 
                 // Grab the key from cInput. If it is null, use default.
-                string k = cInput.GetText(action.ActionName, 1) == null ? key1 : cInput.GetText(action.ActionName, 1);
-                string j = cInput.GetText(action.ActionName, 2) == null ? key2 : cInput.GetText(action.ActionName, 2);
+                string primaryKey = cInput.GetText(action.ActionName, 1) == null ? key1 : cInput.GetText(action.ActionName, 1);
+                string secondaryKey = cInput.GetText(action.ActionName, 2) == null ? key2 : cInput.GetText(action.ActionName, 2);
 
-                cInput.ChangeKey(action.ActionName, k, j);
+                cInput.ChangeKey(action.ActionName, primaryKey, secondaryKey);
 
             } else {
                 cInput.SetKey(action.ActionName, key1, key2);

@@ -124,10 +124,10 @@ public class PixelMask:Hitbox
        
     }
 
-    private bool CollideHitbox(Mask otherb)
+    private bool CollideHitbox(Mask other)
     {
-        if (!(otherb is Hitbox)) return false;
-        Hitbox hitbox = otherb as Hitbox;
+        if (!(other is Hitbox)) return false;
+        Hitbox hitbox = other as Hitbox;
         _point.x = parent.x+_x;
         _point.y = parent.y+_y;
         _rect.x = hitbox.parent.x+hitbox._x;
@@ -136,10 +136,10 @@ public class PixelMask:Hitbox
         _rect.height = hitbox._height;
         return HitTest(_point, threshold, _rect);
     }
-    private bool CollidePixelmask(Mask otherb)
+    private bool CollidePixelmask(Mask other)
     {
-        if (!(otherb is PixelMask)) return false;
-        PixelMask m = otherb as PixelMask;
+        if (!(other is PixelMask)) return false;
+        PixelMask m = other as PixelMask;
         _point.x = parent.x+_x;
         _point.y = parent.y+_y;
         _point2.x = m.parent.x+m._x;
@@ -171,10 +171,10 @@ public class PixelMask:Hitbox
         
     }
 
-    private bool CollideCircle(Mask otherb)
+    private bool CollideCircle(Mask other)
     {
-        if (!(otherb is Circle)) return false;
-        Circle c = otherb as Circle;
+        if (!(other is Circle)) return false;
+        Circle c = other as Circle;
         _point.x = parent.x + _x;
         _point.y = parent.y + _y;
         _rect.x = c.parent.x + c._x;
@@ -324,21 +324,21 @@ public class PixelMask:Hitbox
         _rectB.y = secondBitmapDataPoint.y;
         _rectB.width = other._width;
         _rectB.height = other._height;
-        var surroundingIntersect = _rectA;
-        var objARect = _rectB;
-        objARect.x -= firstPoint.x;
-        objARect.y -= firstPoint.y;
-        surroundingIntersect.x -= secondBitmapDataPoint.x;
-        surroundingIntersect.y -= secondBitmapDataPoint.y;
+        var rectAInB = _rectA;
+        var rectBInA = _rectB;
+        rectBInA.x -= firstPoint.x;
+        rectBInA.y -= firstPoint.y;
+        rectAInB.x -= secondBitmapDataPoint.x;
+        rectAInB.y -= secondBitmapDataPoint.y;
 
-        _recB2.x = objARect.x;
-        _recB2.y = objARect.y;
-        _recB2.width = objARect.width;
-        _recB2.height = objARect.height;
-        _recA2.x=surroundingIntersect.x;
-        _recA2.y= surroundingIntersect.y;
-        _recA2.width=surroundingIntersect.width;
-        _recA2.height= surroundingIntersect.height;
+        _recB2.x = rectBInA.x;
+        _recB2.y = rectBInA.y;
+        _recB2.width = rectBInA.width;
+        _recB2.height = rectBInA.height;
+        _recA2.x=rectAInB.x;
+        _recA2.y= rectAInB.y;
+        _recA2.width=rectAInB.width;
+        _recA2.height= rectAInB.height;
         Rectangle clippedB = clipRect(_recB2);
         Rectangle clippedA = other.clipRect(_recA2);
   

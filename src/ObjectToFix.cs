@@ -95,10 +95,10 @@ public class ObjectToFix : MonoBehaviour
     {
 
         FMODUnity.RuntimeManager.PlayOneShot(PlayerSFX);
-        var em1 = psBack.emission;
-        var em2 = psFront.emission;
-        em1.enabled = true;
-        em2.enabled = false;
+        var backEmission = psBack.emission;
+        var frontEmission = psFront.emission;
+        backEmission.enabled = true;
+        frontEmission.enabled = false;
 
         yield return new WaitForSeconds(1);
 
@@ -107,18 +107,18 @@ public class ObjectToFix : MonoBehaviour
         // The color is set after StopCoroutine so a pending blink step cannot overwrite it.
         sp.color = Color.white;
 
-        var em = psWater.emission;
-        em.enabled = false;
+        var waterEmission = psWater.emission;
+        waterEmission.enabled = false;
 
-        em2.enabled = true;
+        frontEmission.enabled = true;
 
         yield return new WaitForSeconds(2);
 
-        em1.enabled = false;
-        em2.enabled = false;
+        backEmission.enabled = false;
+        frontEmission.enabled = false;
 
-        var em3 = psPlaca.emission;
-        em3.enabled = true;
+        var placaEmission = psPlaca.emission;
+        placaEmission.enabled = true;
 
         placa.DOScaleY(1, 0.3f).SetEase(Ease.OutBounce).OnComplete(() => 
         {
@@ -133,17 +133,17 @@ public class ObjectToFix : MonoBehaviour
 
     System.Collections.IEnumerator hideBarreira()
     {
-        var  dpe = barreira.GetComponent<DPEntity>();
-        var sp = barreira.GetComponent<SpriteRenderer>();
+        var barreiraEntity = barreira.GetComponent<DPEntity>();
+        var barreiraSprite = barreira.GetComponent<SpriteRenderer>();
 
         // The barrier must have a child named "Particles" with a ParticleSystem.
-        var e = barreira.transform.Find("Particles").GetComponent<ParticleSystem>().emission;
-        e.enabled = false;
+        var particlesEmission = barreira.transform.Find("Particles").GetComponent<ParticleSystem>().emission;
+        particlesEmission.enabled = false;
         // The entity type and collidable flag are cleared at once. Only the sprite fade takes 3 s.
-        dpe.type = "";
-        dpe.collidable = false;
+        barreiraEntity.type = "";
+        barreiraEntity.collidable = false;
 
-        sp.DOColor(new Color(1, 1, 1, 0), 3).OnComplete(()=>{ });
+        barreiraSprite.DOColor(new Color(1, 1, 1, 0), 3).OnComplete(()=>{ });
 
         yield return null;
     }

@@ -22,9 +22,9 @@ public class PhoneInput : MonoBehaviour
 
     private Rigidbody rb;
 
-    DPMotionLPF dpplfX;
-    DPMotionLPF dpplfY;
-    DPMotionLPF dpplfZ;
+    DPMotionLPF gravityLPFX;
+    DPMotionLPF gravityLPFY;
+    DPMotionLPF gravityLPFZ;
     // Start is called before the first frame update
     void Start()
     {
@@ -34,9 +34,9 @@ public class PhoneInput : MonoBehaviour
        DPPhoneInputManager.Instance.OnPhoneInputAccelerometer += DetectShake;
 
         DPPhoneInputManager.Instance.OnPhoneInputGyroscope += Instance_OnPhoneInputGyroscope;
-        dpplfX = new DPMotionLPF(0.3f);
-        dpplfY = new DPMotionLPF(0.3f);
-        dpplfZ = new DPMotionLPF(0.3f);
+        gravityLPFX = new DPMotionLPF(0.3f);
+        gravityLPFY = new DPMotionLPF(0.3f);
+        gravityLPFZ = new DPMotionLPF(0.3f);
 
         StartCoroutine(resetRotation());
 
@@ -54,9 +54,9 @@ public class PhoneInput : MonoBehaviour
     void Instance_OnPhoneInputGravitySensor(float x, float y, float z)
     {
         Debug.Log(string.Format("Gravity {0} {1} {2}", x, y, z));
-        x = dpplfX.Filter(x);
-        y = dpplfY.Filter(y);
-        z = dpplfZ.Filter(z);
+        x = gravityLPFX.Filter(x);
+        y = gravityLPFY.Filter(y);
+        z = gravityLPFZ.Filter(z);
 
         // Filtered components below 0.01 snap to zero.
         x = Mathf.Abs(x) < 0.01 ? 0 : x;

@@ -33,9 +33,9 @@ public class PlatformCoil : MonoBehaviour
         while (time <= timeMax)
         {
             float amount = time / timeMax;
-            float scaleY = Mathf.Lerp(1f, 1.5f, Tools.Bounce(amount));
+            float scale = Mathf.Lerp(1f, 1.5f, Tools.Bounce(amount));
 
-            transform.localScale = new Vector3(scaleY, scaleY, 1);
+            transform.localScale = new Vector3(scale, scale, 1);
 
             time += Time.deltaTime;
 

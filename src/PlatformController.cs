@@ -11,7 +11,7 @@ public class PlatformController : MonoBehaviour
 
     public delegate void OnPlayerAction();
 	public delegate void OnPlayerAction2(int dir);
-	public delegate void OnPlayerAction3(float dir);
+	public delegate void OnPlayerAction3(float waitTime);
 
     public event OnPlayerAction OnJumpTolera;
 

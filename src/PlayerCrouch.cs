@@ -32,30 +32,30 @@ public class PlayerCrouch : MonoBehaviour
         this.pc = this.GetComponent<PlatformController>();
         // Crouch and UnCrouch are exact inverses, so every OnCrouch must be matched by one
         // OnUnCrouch; two crouches in a row shrink the boxes twice.
-        this.pc.OnCrouch += new PlatformController.OnPlayerAction(this.Pc_OnCrouch);
-        this.pc.OnUnCrouch += new PlatformController.OnPlayerAction(this.Pc_OnUnCrouch);
+        this.pc.OnCrouch += this.Pc_OnCrouch;
+        this.pc.OnUnCrouch += this.Pc_OnUnCrouch;
     }
 
     private void Crouch()
     {
-        for (int index1 = 0; index1 < this.hitboxes.Length; ++index1)
+        for (int groupIndex = 0; groupIndex < this.hitboxes.Length; ++groupIndex)
         {
-            for (int index2 = 0; index2 < this.hitboxes[index1].hitboxes.Length; ++index2)
+            for (int hitboxIndex = 0; hitboxIndex < this.hitboxes[groupIndex].hitboxes.Length; ++hitboxIndex)
             {
-                DPEntity hitbox = this.hitboxes[index1].hitboxes[index2];
+                DPEntity hitbox = this.hitboxes[groupIndex].hitboxes[hitboxIndex];
                 // Example: height 32 with heightReduction 8 becomes 24, and UnCrouch adds the 8
                 // back.
-                hitbox.height = hitbox.height - this.hitboxes[index1].heightReduction;
-                hitbox.originY = hitbox.originY - this.hitboxes[index1].offsetY;
+                hitbox.height = hitbox.height - this.hitboxes[groupIndex].heightReduction;
+                hitbox.originY = hitbox.originY - this.hitboxes[groupIndex].offsetY;
             }
 
-            for (int index2 = 0; index2 < this.hitboxes[index1].otherTransforms.Length; ++index2)
+            for (int transformIndex = 0; transformIndex < this.hitboxes[groupIndex].otherTransforms.Length; ++transformIndex)
             {
-                Transform otherTransform = this.hitboxes[index1].otherTransforms[index2];
+                Transform otherTransform = this.hitboxes[groupIndex].otherTransforms[transformIndex];
                 Vector3 position = otherTransform.position;
                 // Offsets are applied in world space, so moving the parent between crouch and
                 // uncrouch does not break the restore.
-                position.y -= this.hitboxes[index1].heightReduction;
+                position.y -= this.hitboxes[groupIndex].heightReduction;
                 otherTransform.position = position;
             }
         }
@@ -63,20 +63,20 @@ public class PlayerCrouch : MonoBehaviour
 
     private void UnCrouch()
     {
-        for (int index1 = 0; index1 < this.hitboxes.Length; ++index1)
+        for (int groupIndex = 0; groupIndex < this.hitboxes.Length; ++groupIndex)
         {
-            for (int index2 = 0; index2 < this.hitboxes[index1].hitboxes.Length; ++index2)
+            for (int hitboxIndex = 0; hitboxIndex < this.hitboxes[groupIndex].hitboxes.Length; ++hitboxIndex)
             {
-                DPEntity hitbox = this.hitboxes[index1].hitboxes[index2];
-                hitbox.height = hitbox.height + this.hitboxes[index1].heightReduction;
-                hitbox.originY = hitbox.originY + this.hitboxes[index1].offsetY;
+                DPEntity hitbox = this.hitboxes[groupIndex].hitboxes[hitboxIndex];
+                hitbox.height = hitbox.height + this.hitboxes[groupIndex].heightReduction;
+                hitbox.originY = hitbox.originY + this.hitboxes[groupIndex].offsetY;
             }
 
-            for (int index2 = 0; index2 < this.hitboxes[index1].otherTransforms.Length; ++index2)
+            for (int transformIndex = 0; transformIndex < this.hitboxes[groupIndex].otherTransforms.Length; ++transformIndex)
             {
-                Transform otherTransform = this.hitboxes[index1].otherTransforms[index2];
+                Transform otherTransform = this.hitboxes[groupIndex].otherTransforms[transformIndex];
                 Vector3 position = otherTransform.position;
-                position.y += this.hitboxes[index1].heightReduction;
+                position.y += this.hitboxes[groupIndex].heightReduction;
                 otherTransform.position = position;
             }
         }

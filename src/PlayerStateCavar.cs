@@ -35,7 +35,7 @@ public class PlayerStateCavar : PlayerState
         // Waits one frame before probing collisions.
         yield return null;
 
-        DPEntity _e = player.cavarDetecttor;
+        DPEntity detector = player.cavarDetecttor;
 
         int rayDist = 48;
 
@@ -45,7 +45,7 @@ public class PlayerStateCavar : PlayerState
         // spot free of solid and one-way tiles.
         for (int i = 0; i < rayDist; i++)
         {
-            DPEntity c = _e.CollideTypes(collisionTypesSolidPlusOneWay, _e.transform.position.x, _e.transform.position.y - i);
+            DPEntity c = detector.CollideTypes(collisionTypesSolidPlusOneWay, detector.transform.position.x, detector.transform.position.y - i);
             if (c == null)
             {
                 Debug.Log("Achou vazio!");
@@ -60,7 +60,7 @@ public class PlayerStateCavar : PlayerState
         {
             // Moves past the gap plus the detector's height so the whole body ends up below.
             // Example: gap at 20 with height 16 moves 36 units.
-            int moveDist = (dist) + _e.height;
+            int moveDist = (dist) + detector.height;
 
             Debug.Log("PODE CAVAR! " + moveDist);
 
@@ -83,7 +83,7 @@ public class PlayerStateCavar : PlayerState
         {
             Debug.Log("NÃO PODE CAVAR!");
 
-            int fd = player.PlatformController.FACING_DIR;
+            int facingDir = player.PlatformController.FACING_DIR;
 
             // Forces facing right so the refusal animation always plays unflipped, then restores
             // the saved direction.
@@ -93,7 +93,7 @@ public class PlayerStateCavar : PlayerState
 
             yield return new WaitForSeconds(0.5f);
 
-            player.PlatformController.FACING_DIR = fd;
+            player.PlatformController.FACING_DIR = facingDir;
 
             player.ChangeState(new PlayerStateLocomotion(true));
 

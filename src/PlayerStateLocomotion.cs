@@ -35,7 +35,7 @@ public class PlayerStateLocomotion : PlayerState
 
 
         // Removed again in ExitState, as the sensor handlers are.
-        this.player.PlatformController.OnJumpAction += PlatformController_OnAirJumpAction;
+        this.player.PlatformController.OnJumpAction += PlatformController_OnJumpAction;
         this.player.PlatformController.OnHitGround += PlatformController_OnHitGround;
 
         trail = player.transform.Find("Sprite/Trail").GetComponent<TrailRenderer>();
@@ -109,7 +109,7 @@ public class PlayerStateLocomotion : PlayerState
         onjumped = false;
     }
 
-    private void PlatformController_OnAirJumpAction()
+    private void PlatformController_OnJumpAction()
     {
         Debug.Log("Jump anim");
 
@@ -233,7 +233,7 @@ public class PlayerStateLocomotion : PlayerState
         DPPhoneInputManager.Instance.OnPhoneInputGyroscope -= Instance_OnPhoneInputGyroscope;
         DPPhoneInputManager.Instance.OnPhoneInputLinearAccelerationSensor -= Instance_OnPhoneInputLinearAccelerationSensor;
         DPPhoneInputManager.Instance.OnPhoneInputAccelerometer -= DetectShake;
-        this.player.PlatformController.OnJumpAction -= PlatformController_OnAirJumpAction;
+        this.player.PlatformController.OnJumpAction -= PlatformController_OnJumpAction;
         this.player.PlatformController.OnHitGround -= PlatformController_OnHitGround;
     }
 

@@ -332,8 +332,8 @@ public class ScreensTests : WorldTest
         var add = DPLoadScreenAdditive.Instance;
         var log = new List<string>();
         var progress = new List<int>();
-        add.OnStartLoadEventAddictive += () => log.Add("start");
-        add.OnEndLoadEventAddictive += () => log.Add("end");
+        add.OnStartLoadEventAdditive += () => log.Add("start");
+        add.OnEndLoadEventAdditive += () => log.Add("end");
         add.LoadLevel("Extra", () => log.Add("done"));
         Assert.Equal(new[] { "start" }, log);
         for (int i = 0; i < 8; i++)
